@@ -1,0 +1,8 @@
+namespace CyriRen
+{
+    /// <summary>
+    /// Input events; the A, B and C suffixes separate three buttons.
+    /// </summary>
+    public enum InputTypes { HOVER, HOVER_ON, HOVER_OFF, DOWN_A, DOWN_B, DOWN_C, HOLD_A, HOLD_B, HOLD_C, UP_A, UP_B, UP_C, 
+        SCROLL_UP, SCROLL_DOWN, MOVE_UP, MOVE_DOWN, MOVE_LEFT, MOVE_RIGHT, SWITCH, CONFIRM, CANCEL, FOCUS, LOSE_FOCUS }
+}
