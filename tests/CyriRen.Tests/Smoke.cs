@@ -1,0 +1,10 @@
+namespace CyriRen.Tests
+{
+    using Xunit;
+
+    public class Smoke
+    {
+        [Fact]
+        public void Runs() { Assert.True(true); }
+    }
+}
