@@ -28,6 +28,12 @@ namespace CyriRen
         public static implicit operator double(Angle Ang) { return Ang.A; }
         public static implicit operator Angle(double d) { return new Angle(d); }
 
+        /// <summary>
+        /// A quarter turn, PI/2.
+        /// </summary>
+        public static Angle Right { get { return Math.PI / 2; } }
+        public static Angle FromDegrees(double Degrees) { return Degrees * Math.PI / 180; }
+
         public Angle Normalized
         {
             get

@@ -145,6 +145,10 @@ namespace CyriRen
         #region Collision Shape Variables
         //collisions
         public double Elasticity = 1;
+        /// <summary>
+        /// When true, collisions do not move this Entity; the other side bounces off it as off a Static one.
+        /// </summary>
+        public bool NoBounce = false;
         protected double CollisionRadius = 0;
         protected Vector[] CollisionMap = null;
         #endregion

@@ -126,7 +126,9 @@ namespace CyriRen
 			return NewEnt;
 		}
 		public Entity Make(string TypeName, Entity Par, Vector Loc, double Ang, Vector Vel, double Spin) { return Make(TypeName, Par, Loc, Ang, Vel, Spin, Vector.Empty, 0); }
+		public Entity Make(string TypeName, Entity Par, Vector Loc, double Ang, Vector Vel) { return Make(TypeName, Par, Loc, Ang, Vel, 0, Vector.Empty, 0); }
 		public Entity Make(string TypeName, Entity Par, Vector Loc, double Ang) { return Make(TypeName, Par, Loc, Ang, Vector.Empty, 0, Vector.Empty, 0); }
+		public Entity Make(string TypeName, Entity Par, Vector Loc) { return Make(TypeName, Par, Loc, 0, Vector.Empty, 0, Vector.Empty, 0); }
 		public Entity Make(string TypeName, Entity Par) { return Make(TypeName, Par, Vector.Empty, 0, Vector.Empty, 0, Vector.Empty, 0); }
 		public Entity Make(string TypeName) { return Make(TypeName, null, Vector.Empty, 0, Vector.Empty, 0, Vector.Empty, 0); }
 
@@ -934,8 +936,11 @@ namespace CyriRen
 
 			if(A.Static)
 				Log("Collision Entity A was static, this should not happen");
-			else if (B.Static)
+			else if (B.Static || B.NoBounce)
 				TransferVelocityStatic(A, B, PointOfImpact, CollisionNormal, CollisionTangent, CollisionDepth);
+			else if (A.NoBounce)
+				// The normal points toward A, so it is flipped to push B away.
+				TransferVelocityStatic(B, A, PointOfImpact, CollisionNormal * -1, CollisionTangent, CollisionDepth);
 			else
 				TransferVelocity(A, B, PointOfImpact, CollisionNormal, CollisionTangent, CollisionDepth);
 

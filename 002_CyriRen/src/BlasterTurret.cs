@@ -27,7 +27,7 @@ namespace CyriRen
         protected override void Init()
         {
             base.Init();
-            CollisionShape = new Vector[] {new Vector(-1.25, 0), new Vector(-0.5, 1.5), new Vector(0.5, 1.5), new Vector(1.25, 0),
+            CollisionMap = new Vector[] {new Vector(-1.25, 0), new Vector(-0.5, 1.5), new Vector(0.5, 1.5), new Vector(1.25, 0),
                 new Vector(0.5, -1.5), new Vector(-0.5, -1.5)};
 
             TextureSize = 4.0;
@@ -41,7 +41,7 @@ namespace CyriRen
         }
 
         [MapProperty()]
-        public float Health = 5;
+        public double Health = 5;
 
         public override void Deploy()
         {
@@ -123,7 +123,7 @@ namespace CyriRen
             base.Destroy();
         }
 
-        public float HP
+        public double HP
         {
             get
             {
@@ -135,9 +135,9 @@ namespace CyriRen
             }
         }
 
-        public void Damage(Entity Damager, Entity Responsible, float Amount)
+        public void Damage(Entity Damager, Entity Responsible, double Amount)
         {
-            // Health is a float and is not clamped, so it can go negative; destruction happens at
+            // Health is not clamped, so it can go negative; destruction happens at
             // zero or below.
             HP -= Amount;
 

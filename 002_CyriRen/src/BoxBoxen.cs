@@ -1,6 +1,3 @@
-using ClawLib;
-using BearLib;
-
 namespace CyriRen
 {
 /// <summary>

@@ -1,5 +1,3 @@
-using TRN;
-
 namespace CyriRen
 {
   class CyriRenCursor : GUICursor

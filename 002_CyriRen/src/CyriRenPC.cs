@@ -1,6 +1,3 @@
-using BearLib;
-using ClawLib;
-
 namespace CyriRen
 {
 /// <summary>

@@ -22,7 +22,7 @@ namespace CyriRen
             this.Mass = 1;
             this.HP = 15;
             ListOrder = 26;
-            CollisionShape = new Vector[] { new Vector(-.5, 0), new Vector(0, .5 * Math.Sqrt(3))
+            CollisionMap = new Vector[] { new Vector(-.5, 0), new Vector(0, .5 * Math.Sqrt(3))
                 , new Vector(.5, 0), new Vector(0, -.5 * Math.Sqrt(3)) };
             // Clearance is a narrow strip half a unit wide running from 0.5 out to 100 ahead of
             // the pod.

@@ -1,6 +1,4 @@
 using System;
-using ClawLib;
-using BearLib;
 
 namespace CyriRen
 {

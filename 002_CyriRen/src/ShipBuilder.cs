@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using TRN;
-
 namespace CyriRen
 {
   /// <summary>
@@ -216,7 +214,7 @@ namespace CyriRen
           {
             // Converts the cursor direction into one of 24 steps of 15 degrees (12 / pi per
             // radian), e.g. pi/2 gives 6.
-            Angle REAngle = MouseLoc - PlacementLocation;
+            Angle REAngle = (Angle)(MouseLoc - PlacementLocation);
             byte NewAngle = (byte)Math.Round((double)REAngle.Normalized * 12 / Math.PI);
 
             // Subtracts the attach point's own angle step, wrapping into 0..23; e.g. NewAngle 2

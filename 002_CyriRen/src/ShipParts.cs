@@ -71,7 +71,7 @@ namespace CyriRen
                         new Vector(
                             (Point1.X + Point2.X) / 2,
                             (Point1.Y + Point2.Y) / 2),
-                        Point1 - Point2 + Angle.Right,
+                        (Angle)(Point1 - Point2 + Angle.Right),
                         new Size(
                             (Point1 - Point2).Magnitude,
                             0.05)
@@ -498,8 +498,8 @@ namespace CyriRen
                 Location + (new Vector(0, 1) + Rotation),
                 Location + (new Vector(0, 40) + Rotation),
                 this,
-                ref Kicker,
-                ref HitPoint
+                out Kicker,
+                out HitPoint
             );
             if (Kicker != null)
             {
@@ -606,7 +606,7 @@ namespace CyriRen
             // Stretches the sprite between PointA and PointB: centred at their midpoint, turned
             // along them, and as long as the gap between them.
             Location = new Vector((PointA.X + PointB.X) / 2, (PointA.Y + PointB.Y) / 2);
-            Rotation = PointA - PointB;
+            Rotation = (Angle)(PointA - PointB);
             TextureSize.Y = (PointA - PointB).Magnitude;
             TextureSize.X = Width;
             base.Update(DT);

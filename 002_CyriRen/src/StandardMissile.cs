@@ -21,7 +21,7 @@ namespace CyriRen
         {
             this.Texture = "Red";
             this.TextureSize = new Size(.25, 1);
-            CollisionShape = new Vector[] { new Vector(.125, .5), new Vector(.125, -.5),
+            CollisionMap = new Vector[] { new Vector(.125, .5), new Vector(.125, -.5),
                                             new Vector(-.125, -.5), new Vector(-.125, .5)};
             // Shape and texture are set before base.Init runs.
             base.Init();

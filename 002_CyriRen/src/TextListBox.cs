@@ -1,7 +1,5 @@
 using System;
 
-using TRN;
-
 namespace CyriRen
 {
   class TextListBox : GUIListFramework
