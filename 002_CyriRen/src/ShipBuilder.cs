@@ -704,7 +704,7 @@ namespace CyriRen
 
       // Step index of the direction from the attach point to the part origin, used to make the
       // cursor angle relative to that point.
-      AngleFix = (byte)Math.Round((double)(Angle)(AttachLocation * -1) *
+      AngleFix = (byte)Math.Round((double)((Angle)(AttachLocation * -1)).Normalized *
           12 / Math.PI);
       // Marks no angle as shown until the next frame in SelectAngle calls PlacePart.
       AttachAngle = 255;
