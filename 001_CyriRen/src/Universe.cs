@@ -266,8 +266,6 @@ namespace CyriRen
         /// </summary>
         public virtual void InputEvent(string Event)
         {
-            // The settings default binds "SystemExit" without a space, which does not equal the
-            // "System Exit" checked here.
             if (Event == "System Exit")
                 ConsoleCommand("Quit");
         }
@@ -282,7 +280,7 @@ namespace CyriRen
                 "[Key Map]",
                 "GUI Click\tMouseLeft",
                 "GUI Click B\tMouseRight",
-                "SystemExit\tF4",
+                "System Exit\tF4",
                 "",
                 "[Graphics]",
                 "Resolution\t800x600"
