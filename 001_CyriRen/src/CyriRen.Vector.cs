@@ -68,6 +68,16 @@ namespace CyriRen
             }
         }
         /// <summary>
+        /// The unit vector in the direction of this vector, the same as Normalized.
+        /// </summary>
+        public Vector Unit
+        {
+            get
+            {
+                return Normalized;
+            }
+        }
+        /// <summary>
         /// The vector 90 degrees to the right of this vector.
         /// </summary>
         public Vector Perp
