@@ -68,9 +68,9 @@ namespace CyriRen
                 else
                     CurrentSettings.Add(new Property(Parts[0], Parts[1]));
             }
-            // A final group with no settings adds no entry here, so it can leave Groups longer
-            // than Settings.
-            if (CurrentSettings.Count > 0)
+            // The last group's settings are added even when there are none, so Groups and
+            // Settings stay the same length.
+            if (GroupList.Count > TempSettingsList.Count)
             {
                 TempSettingsList.Add(CurrentSettings.ToArray());
                 CurrentSettings.Clear();

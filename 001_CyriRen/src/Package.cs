@@ -613,6 +613,9 @@ namespace CyriRen
                         ResourceData.Close();
                         continue;
                     }
+                    // A BAD entry has no data to copy; it is kept as it was.
+                    if (Entries[i].Type == ResourceTypes.BAD)
+                        continue;
                     // Every other resource is re-read from the existing package through its
                     // package.resource name, so the package must be reachable by that name in the
                     // package list.
