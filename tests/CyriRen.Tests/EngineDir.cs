@@ -7,8 +7,8 @@ namespace CyriRen.Tests
 
     /// <summary>
     /// The engine keeps its settings, packages and map files in the current directory and in
-    /// static state, so each test runs in a fresh temporary directory, with the settings read and
-    /// the package list made there as the Universe does at startup, and the test classes that do
+    /// static state, so each test runs in a fresh temporary directory, with the log opened, the
+    /// settings read and the package list made there as the Universe does at startup, and the test classes that do
     /// this share the "Engine" collection so they never run at the same time.
     /// </summary>
     public abstract class EngineDir : IDisposable
@@ -22,6 +22,7 @@ namespace CyriRen.Tests
             Dir = Path.Combine(Path.GetTempPath(), "CyriRenTests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
             Environment.CurrentDirectory = Dir;
+            LogFile.Init();
             SettingsFile.Init();
             Package.MakePackageList();
             EntityDB.AddEntitySource(typeof(Entity).Assembly.Location);

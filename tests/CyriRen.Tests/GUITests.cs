@@ -3,7 +3,8 @@ namespace CyriRen.Tests
     using System.Collections.Generic;
     using Xunit;
 
-    public class GUITests
+    [Collection("Engine")]
+    public class GUITests : EngineDir
     {
         /// <summary>
         /// A list as the game's lists drive it: entries and scrolling from the subclass.

@@ -139,6 +139,8 @@ namespace CyriRen.Tests
             {
                 Steps = Queue;
                 Failure = null;
+                // The game opens its own log, as a program starts with none open.
+                LogFile.Close();
                 new GameRun();
                 if (Failure != null)
                     throw new Exception("A step failed", Failure);

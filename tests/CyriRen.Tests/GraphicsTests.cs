@@ -8,7 +8,8 @@ namespace CyriRen.Tests
     using Xunit;
     using D3D = SlimDX.Direct3D9;
 
-    public class GraphicsTests
+    [Collection("Engine")]
+    public class GraphicsTests : EngineDir
     {
         private static Color Tint(TextureCache Cache, string Name)
         {
