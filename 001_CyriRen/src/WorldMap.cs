@@ -32,7 +32,7 @@ namespace CyriRen
     /// [Entity]	BlasterTurret
     /// Location	Vector	12.5,4
     /// Rotation	Angle	1.5708
-    /// Health	float	8
+    /// Health	double	8
     /// </code>
     /// </remarks>
     internal static class WorldMap
