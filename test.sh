@@ -8,9 +8,11 @@ runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tool
 display=""
 [ -n "${DISPLAY:-}" ] || display="xvfb-run -a"
 export MONO_IOMAP=all
-$display mono "$runner" tests/CyriRen.Tests/bin/Debug/net48/CyriRen.Tests.dll -noshadow -parallel none | tee /tmp/cyriren-tests.out
+out=$(mktemp)
+$display mono "$runner" tests/CyriRen.Tests/bin/Debug/net48/CyriRen.Tests.dll -noshadow -parallel none | tee "$out"
 status=${PIPESTATUS[0]}
-line=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" /tmp/cyriren-tests.out | tail -1)
+line=$(grep -aE "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" "$out" | tail -1)
+rm -f "$out"
 total=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')
 errors=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
 failed=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
