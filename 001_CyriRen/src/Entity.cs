@@ -265,11 +265,12 @@ namespace CyriRen
         {
             // A null AnimationSet passes this check and is handed to GetSequence.
             if (AnimationSet == string.Empty) { return; }
-            AnimationCurrentSequence = SpriteAnimation.GetSequence(AnimationSet, Sequence);
-            // An empty sequence Name means the lookup found nothing. The current animation then
-            // stays cleared rather than throwing.
-            if (AnimationCurrentSequence.Name != string.Empty)
+            AnimationSequence Found = SpriteAnimation.GetSequence(AnimationSet, Sequence);
+            // A null sequence Name means the lookup found nothing. The current animation then
+            // plays on rather than throwing.
+            if (Found.Name != null)
             {
+                AnimationCurrentSequence = Found;
                 AnimationFrameIndex = AnimationCurrentSequence.StartFrame;
                 AnimationCurrentFrame = SpriteAnimation.GetFrame(AnimationSet, AnimationFrameIndex);
                 // This reads World.Time, so it needs the Entity to be in a World.

@@ -318,9 +318,10 @@ namespace CyriRen
 			if (AnimationSet == string.Empty)
 				return;
 			
-			AnimationCurrentSequence = SpriteAnimation.GetSequence(AnimationSet, Sequence);
-			if (AnimationCurrentSequence.Name != string.Empty)
+			AnimationSequence Found = SpriteAnimation.GetSequence(AnimationSet, Sequence);
+			if (Found.Name != null)
 			{
+				AnimationCurrentSequence = Found;
 				AnimationFrameIndex = AnimationCurrentSequence.StartFrame;
 				AnimationCurrentFrame = SpriteAnimation.GetFrame(AnimationSet, AnimationFrameIndex);
 				AnimationTime = GUI.Time;
