@@ -175,8 +175,10 @@ namespace CyriRen
             NumberShips--;
             
             // One is stepped back so that NextShip lands on the same index, which now holds the
-            // following ship.
+            // following ship. A slide still running is ended, so NextShip does not ignore the call;
+            // the outgoing ship slides out with the next one.
             CurrentShip--;
+            Scroll = 0;
             NextShip();
             }
 

@@ -15,6 +15,10 @@ namespace CyriRen.Tests
     {
         private static Queue<Action<GameRun>> Steps;
         private static Exception Failure;
+        /// <summary>
+        /// Set by an Until step whose condition does not hold yet, so that it runs again next frame.
+        /// </summary>
+        private static bool Again;
         private const int MouseLeft = 0x01, MouseRight = 0x02;
 
         private GameRun() : base(new string[0]) { }
@@ -33,7 +37,12 @@ namespace CyriRen.Tests
             try
             {
                 if (Steps.Count > 0)
-                    Steps.Dequeue()(this);
+                {
+                    Again = false;
+                    Steps.Peek()(this);
+                    if (!Again)
+                        Steps.Dequeue();
+                }
                 else
                     ConsoleCommand("Quit");
             }
@@ -63,6 +72,14 @@ namespace CyriRen.Tests
         }
 
         /// <summary>
+        /// Asks the game window to close, as its close button does.
+        /// </summary>
+        internal void CloseWindow()
+        {
+            ((Form)typeof(Universe).GetField("GFX", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this)).Close();
+        }
+
+        /// <summary>
         /// A script of steps, each run after one frame.
         /// </summary>
         internal class Script
@@ -73,6 +90,34 @@ namespace CyriRen.Tests
             {
                 Queue.Enqueue(Step);
                 return this;
+            }
+
+            /// <summary>
+            /// Waits, a frame at a time, until the condition holds; fails after 2000 frames.
+            /// </summary>
+            internal Script Until(Func<GameRun, bool> Done)
+            {
+                int Frames = 0;
+                return Do(G =>
+                {
+                    if (++Frames > 2000)
+                        throw new TimeoutException("The game never got there");
+                    Again = !Done(G);
+                });
+            }
+
+            /// <summary>
+            /// Waits for that many seconds of game time, as long as a ship takes to slide in.
+            /// </summary>
+            internal Script WaitSeconds(double Seconds)
+            {
+                double End = -1;
+                return Until(G =>
+                {
+                    if (End < 0)
+                        End = G.GUI.Time + Seconds;
+                    return G.GUI.Time >= End;
+                });
             }
 
             internal Script Wait(int Frames)
@@ -139,8 +184,10 @@ namespace CyriRen.Tests
             {
                 Steps = Queue;
                 Failure = null;
-                // The game opens its own log, as a program starts with none open.
+                // The game opens its own log, as a program starts with none open, and its ship
+                // store starts unchanged, as in a fresh process.
                 LogFile.Close();
+                typeof(ShipFile).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
                 new GameRun();
                 if (Failure != null)
                     throw new Exception("A step failed", Failure);
