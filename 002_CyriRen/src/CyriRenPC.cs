@@ -1,8 +1,8 @@
 namespace CyriRen
 {
 /// <summary>
-/// Routes player input. Escape and the collision debug toggle always work. After that, input goes
-/// to ship select, then the builder, and only then to the avatar.
+/// Routes player input. Escape and the collision debug toggle always work. After that, unless the
+/// game is paused, input goes to ship select, then the builder, and only then to the avatar.
 /// </summary>
 class CyriRenPC : CyriRenObject
     {
@@ -94,6 +94,9 @@ class CyriRenPC : CyriRenObject
                 }
             return;
             }
+
+        // While the pause menu is open the screen under it stands still and takes no input.
+        if (Universe.World.Paused) return;
 
         if (Universe.SS != null)
             {
