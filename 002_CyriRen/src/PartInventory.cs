@@ -48,7 +48,7 @@ namespace CyriRen
 			Make("P3Button", new GUISettings{Name="CancelShip", Text="Cancel", TextSize = new Size(0.25, 0.3), Texture = "Black", Location = new Vector(2.5,0.0), Scale = new Size(3.0,0.5), Parent="BottomPanel"});
 			Make("P3Button", new GUISettings{Name="PieceRotate", Text="Change Attachment Point", TextSize = new Size(0.25, 0.3), Texture = "Black", Location = new Vector(0.0,0.0), Scale = new Size(9.0,0.5), Parent="BottomPanel", Hide=true});
 
-		Make("PartInventoryList", new GUISettings{Name = "PartsList", Position = GUIPosition.Center});
+		Make("PartInventoryList", new GUISettings{Name = "PartsList", Position = GUIPosition.Left});
 		GUI.SetFocus(this);
 		}
 
