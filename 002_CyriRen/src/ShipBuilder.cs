@@ -213,9 +213,9 @@ namespace CyriRen
         case BuildMode.SelectAngle:
           {
             // Converts the cursor direction into one of 24 steps of 15 degrees (12 / pi per
-            // radian), e.g. pi/2 gives 6.
+            // radian), e.g. pi/2 gives 6; a direction just short of 2 pi rounds to 24, which is 0.
             Angle REAngle = (Angle)(MouseLoc - PlacementLocation);
-            byte NewAngle = (byte)Math.Round((double)REAngle.Normalized * 12 / Math.PI);
+            byte NewAngle = (byte)(Math.Round((double)REAngle.Normalized * 12 / Math.PI) % 24);
 
             // Subtracts the attach point's own angle step, wrapping into 0..23; e.g. NewAngle 2
             // with AngleFix 5 gives 21.
