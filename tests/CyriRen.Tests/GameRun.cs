@@ -91,11 +91,32 @@ namespace CyriRen.Tests
             }
 
             /// <summary>
+            /// Moves the cursor to a world location, through the camera as World.CursorLocation
+            /// reads it back (the camera is not turned).
+            /// </summary>
+            internal Script MoveToWorld(Func<GameRun, Vector> Where)
+            {
+                return Do(G =>
+                {
+                    Vector L;
+                    double A, Z;
+                    G.GetCamera(out L, out A, out Z);
+                    Vector W = Where(G);
+                    G.Input.CursorLocation = new Vector((W.X - L.X) / Z, -(W.Y - L.Y) / Z);
+                }).Wait(1);
+            }
+
+            /// <summary>
             /// Moves the cursor onto the named element and clicks it with the left button.
             /// </summary>
             internal Script Click(string Name)
             {
                 return MoveTo(G => G.Find(Name).Location).Press(MouseLeft);
+            }
+
+            internal Script LeftClick()
+            {
+                return Press(MouseLeft);
             }
 
             internal Script RightClick()

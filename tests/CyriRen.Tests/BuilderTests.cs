@@ -1,0 +1,334 @@
+namespace CyriRen.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Windows.Forms;
+    using Xunit;
+    using static global::CyriRen.Tests.BuilderSteps;
+
+    /// <summary>
+    /// The Ship Builder played through the game: opened from Ship Select with Create (or Edit on
+    /// a saved ship), the parts picked from the list, the discs and angles chosen with the world
+    /// cursor, and the design read back from the world, the GUI texts and Ships.data.
+    /// </summary>
+    [Collection("Engine")]
+    public class BuilderTests : EngineDir
+    {
+        public BuilderTests()
+        {
+            EntityDB.AddEntitySource(typeof(ShipSelect).Assembly.Location);
+        }
+
+        /// <summary>
+        /// The ship being built: the only DesignShip in the builder's world.
+        /// </summary>
+        static DesignShip Ship(GameRun G)
+        {
+            return G.World.Entities.OfType<DesignShip>().Single();
+        }
+
+        static ShipPart Part(GameRun G, int Index)
+        {
+            return (ShipPart)Ship(G).DesignEntities[Index];
+        }
+
+        /// <summary>
+        /// The part picked but not yet attached, held in the builder's other DesignGroup.
+        /// </summary>
+        static ShipPart NewPart(GameRun G)
+        {
+            DesignGroup Holder = G.World.Entities.OfType<DesignGroup>().Single(D => !(D is DesignShip));
+            return Holder.DesignEntities.OfType<ShipPart>().SingleOrDefault();
+        }
+
+        static SBPlacementPoint[] Discs(GameRun G)
+        {
+            return G.World.Entities.OfType<Group>().SelectMany(P => P.Children).OfType<SBPlacementPoint>().ToArray();
+        }
+
+        static string Text(GameRun G, string Name)
+        {
+            return (string)G.Find(Name).Query("Text");
+        }
+
+        /// <summary>
+        /// The list as shown: each visible slot's icon and the count on its label.
+        /// </summary>
+        static string Stock(GameRun G)
+        {
+            FieldInfo Label = typeof(GUITextButton).GetField("Label", BindingFlags.NonPublic | BindingFlags.Instance);
+            string S = "";
+            for (int i = 0; i < 12; i++)
+                if (G.Find("Entry" + i).Visible)
+                    S += G.Find("Entry" + i).Texture.ToString().Replace("ShipParts.IconsA.", "") + " "
+                        + ((GUIText)Label.GetValue(G.Find("PQty" + i))).Query("Text") + ", ";
+            return S;
+        }
+
+        /// <summary>
+        /// Ship Select's Create on the "--New Ship--" slot of an empty Ships.data.
+        /// </summary>
+        static GameRun.Script NewShip()
+        {
+            return new GameRun.Script().Wait(3).Click("NewShip").Wait(2);
+        }
+
+        /// <summary>
+        /// Ship Select's Edit on the first saved ship.
+        /// </summary>
+        static GameRun.Script EditFirst()
+        {
+            return new GameRun.Script().Wait(3).Click("EditShip").Wait(2);
+        }
+
+        /// <summary>
+        /// A new ship with its core picked.
+        /// </summary>
+        static GameRun.Script NewCore()
+        {
+            return NewShip().Click("Entry0").Wait(2);
+        }
+
+        static void Write(string Ships)
+        {
+            File.WriteAllText("Ships.data", Ships);
+        }
+
+        [Fact]
+        public void ANewShipPicksItsCoreThenTheListShowsTheStock()
+        {
+            string Cores = null, Stock1 = null, Parts = null, Mass = null, Health = null;
+            string Type = null;
+            Vector Location = Vector.Empty;
+            NewShip()
+                .Do(G => Cores = Stock(G))
+                .Click("Entry1")
+                .Wait(2)
+                .Do(G => Stock1 = Stock(G))
+                .Do(G => { Type = Part(G, 0).EntityType; Location = Part(G, 0).Location; })
+                .Do(G => { Parts = Text(G, "PartCount"); Mass = Text(G, "Mass"); Health = Text(G, "Health"); })
+                .Play();
+            Assert.Equal("Core 1, TriCore 1, ", Cores);
+            Assert.Equal("TriCore", Type);
+            Assert.Equal(Vector.Empty, Location);
+            Assert.Equal("Rod 8, Booster 2, SupaBoost 2, TurboBoost 2, OmegaRocket 1, Blaster 2, MiniBlaster 2, "
+                + "Cannon 2, Spreadgun 2, KineticWhip 2, Shield 2, ", Stock1);
+            Assert.Equal(new[] { "1", "3", "30" }, new[] { Parts, Mass, Health });
+        }
+
+        [Fact]
+        public void PartsArePickedByClickAndByTheArrowKeysWhileTheListHasFocus()
+        {
+            List<string> Picked = new List<string>();
+            bool Up = true, Down = true;
+            Action<GameRun> Record = G => Picked.Add(NewPart(G).EntityType
+                + (G.Find("Highlight").Location == Entry(G, NewPart(G).EntityType).Location ? "" : " unmarked"));
+            NewCore()
+                .Do(G => { Up = G.Find("ListUp").Interactive; Down = G.Find("ListDown").Interactive; })
+                .Click("Entry0").Wait(1).Do(Record)
+                .Press(Keys.Right).Do(Record)
+                .Press(Keys.Down).Do(Record)
+                .Press(Keys.Left).Do(Record)
+                .Press(Keys.Up).Do(Record)
+                .Play();
+            Assert.Equal(new[] { "Rod", "Booster", "TurboBoost", "SuperBoost", "Rod" }, Picked);
+            // The whole stock fits the twelve slots, so neither arrow can scroll it.
+            Assert.False(Up);
+            Assert.False(Down);
+        }
+
+        [Fact]
+        public void ListDownScrollsOneRowAndTheSlotsThenPickFromThere()
+        {
+            string[] Types = { "Rod", "Booster", "SuperBoost", "TurboBoost", "OmegaRocket", "Blaster", "MiniBlaster" };
+            SparePart[] Long = Types.Concat(Types).Select(T => new SparePart { TypeName = T, Icon = Icon(T), Quantity = 1 }).ToArray();
+            string Top = null, Picked = null, Back = null;
+            NewCore()
+                .Do(G => G.Find("PartsList").Command("List", Long))
+                .Wait(1)
+                .Click("ListDown")
+                .Do(G => Top = G.Find("Entry0").Texture.ToString())
+                .Click("Entry0").Wait(1)
+                .Do(G => Picked = NewPart(G).EntityType)
+                .Click("ListUp")
+                .Do(G => Back = G.Find("Entry0").Texture.ToString())
+                .Play();
+            Assert.Equal(Icon("SuperBoost"), Top);
+            Assert.Equal("SuperBoost", Picked);
+            Assert.Equal(Icon("Rod"), Back);
+        }
+
+        [Fact]
+        public void APartIsAttachedAtTheChosenDiscAndAngle()
+        {
+            Vector[] DiscsShown = null;
+            Vector Active = Vector.Empty;
+            bool Rotate = true, Save = true, SaveAfter = false;
+            Vector Shown = Vector.Empty, Placed = Vector.Empty;
+            double Turn = 0;
+            int Count = 0;
+            string Left = null;
+            NewCore()
+                .Pick("Cannon")
+                .Do(G => DiscsShown = Discs(G).Select(D => D.Location).ToArray())
+                .MoveToWorld(G => new Vector(1.4, 0.3))
+                .Do(G => Active = Discs(G).Single(D => D.Texture.ToString() == "ShipBuilder.PivotIndicatorActive").Location)
+                .LeftClick()
+                .Do(G => { Rotate = G.Find("PieceRotate").Visible; Save = G.Find("SaveShip").Visible; })
+                .MoveToWorld(G => new Vector(1, 0) + Dir(90) * 3)
+                .Do(G => Shown = NewPart(G).Location)
+                .LeftClick()
+                .Do(G => { Count = Ship(G).DesignEntities.Count; Placed = Part(G, 1).Location; Turn = Part(G, 1).Rotation; })
+                .Do(G => { Left = Stock(G); SaveAfter = G.Find("SaveShip").Visible; })
+                .Play();
+            Assert.Equal(new[] { new Vector(-1, 0), new Vector(1, 0) }, DiscsShown);
+            Assert.Equal(new Vector(1, 0), Active);
+            Assert.False(Rotate);
+            Assert.False(Save);
+            Assert.Equal(new Vector(2, 0), Shown);
+            Assert.Equal(2, Count);
+            Assert.Equal(new Vector(2, 0), Placed);
+            Assert.Equal(Math.PI / 2, Turn, 6);
+            Assert.Contains("Cannon 1,", Left);
+            Assert.True(SaveAfter);
+        }
+
+        [Fact]
+        public void ACollidingAngleIsShownButRefused()
+        {
+            bool Bad = false, Good = true;
+            int Count = 0, After = 0;
+            NewCore()
+                .Pick("Cannon")
+                .MoveToWorld(G => new Vector(1.3, 0)).LeftClick()
+                .MoveToWorld(G => new Vector(1, 0) + Dir(270) * 3)
+                .Do(G => Bad = NewPart(G).BadAngle)
+                .LeftClick()
+                .Do(G => Count = Ship(G).DesignEntities.Count)
+                .MoveToWorld(G => new Vector(1, 0) + Dir(60) * 3)
+                .Do(G => Good = !NewPart(G).BadAngle)
+                .LeftClick()
+                .Do(G => After = Ship(G).DesignEntities.Count)
+                .Play();
+            Assert.True(Bad);
+            Assert.Equal(1, Count);
+            Assert.True(Good);
+            Assert.Equal(2, After);
+        }
+
+        /// <summary>
+        /// A cursor direction just short of a full turn rounds to step 24, which is step 0: a
+        /// Cannon there would lie over the Rod already pointing straight up from the disc.
+        /// </summary>
+        [Fact]
+        public void ACursorJustShortOfAFullTurnIsStepZero()
+        {
+            bool Bad = false;
+            int Count = 0;
+            NewCore()
+                .Attach("Rod", new Vector(1, 0), 0)
+                .Pick("Cannon")
+                .MoveToWorld(G => new Vector(1.3, 0)).LeftClick()
+                .MoveToWorld(G => new Vector(1, 0) + Dir(-5) * 3)
+                .Do(G => Bad = NewPart(G).BadAngle)
+                .LeftClick()
+                .Do(G => Count = Ship(G).DesignEntities.Count)
+                .Play();
+            Assert.True(Bad);
+            Assert.Equal(2, Count);
+        }
+
+        /// <summary>
+        /// Each click on "Change Attachment Point" puts the next of the Omega Rocket's three points
+        /// on the disc; on its last point, (1,0), pointing back over the core is refused.
+        /// </summary>
+        [Fact]
+        public void ChangeAttachmentPointStepsThroughThePartsPoints()
+        {
+            List<double> Reach = new List<double>();
+            bool Shown = false, Bad = false;
+            Vector Disc = new Vector(1, 0);
+            Action<GameRun> Record = G => Reach.Add(Math.Round(Vector.Distance(NewPart(G).Location, Disc), 6));
+            NewCore()
+                .Pick("OmegaRocket")
+                .MoveToWorld(G => new Vector(1.3, 0)).LeftClick()
+                .Do(G => Shown = G.Find("PieceRotate").Visible)
+                .MoveToWorld(G => Disc + Dir(90) * 3).Do(Record)
+                .Click("PieceRotate").MoveToWorld(G => Disc + Dir(90) * 3).Do(Record)
+                .Click("PieceRotate").MoveToWorld(G => Disc + Dir(90) * 3).Do(Record)
+                .MoveToWorld(G => Disc + Dir(270) * 3)
+                .Do(G => Bad = NewPart(G).BadAngle)
+                .Play();
+            Assert.True(Shown);
+            Assert.Equal(new[] { Math.Round(Math.Sqrt(3), 6), 1, 1 }, Reach);
+            Assert.True(Bad);
+        }
+
+        /// <summary>
+        /// Where two Rods meet by a Shield, every angle of a MiniBlaster collides.
+        /// </summary>
+        [Fact]
+        public void ADiscWithNoRoomSaysSoAndStaysInPlacement()
+        {
+            Write("Ship Crowded\nCore 0 0 0 0 0 \nRod 0 1 0 21 0 \nShield 0 0 0 13 0 \nRod 1 1 1 16 0 \n\n");
+            string Message = null;
+            int DiscCount = 0;
+            bool Hidden = false;
+            EditFirst()
+                .Pick("MiniBlaster")
+                .MoveToWorld(G => new Vector(-0.414214, 1.414214)).LeftClick()
+                .Do(G => { Message = Text(G, "MessageText"); DiscCount = Discs(G).Length; Hidden = !NewPart(G).Visible; })
+                .Play();
+            Assert.Equal("There is no room for this piece at the selected location.", Message);
+            Assert.NotEqual(0, DiscCount);
+            Assert.True(Hidden);
+        }
+    }
+
+    /// <summary>
+    /// Builder steps for the scripts: picking a part from the list and attaching it.
+    /// </summary>
+    static class BuilderSteps
+    {
+        /// <summary>
+        /// The list slot that shows the part type's icon.
+        /// </summary>
+        internal static GUIEntity Entry(GameRun G, string Type)
+        {
+            string I = Icon(Type);
+            for (int i = 0; i < 12; i++)
+                if (G.Find("Entry" + i).Visible && G.Find("Entry" + i).Texture.ToString() == I)
+                    return G.Find("Entry" + i);
+            throw new Exception(Type + " is not in the list");
+        }
+
+        internal static GameRun.Script Pick(this GameRun.Script S, string Type)
+        {
+            return S.MoveTo(G => Entry(G, Type).Location).LeftClick();
+        }
+
+        /// <summary>
+        /// Picks the part, clicks the disc and clicks again with the cursor 3 units from the disc
+        /// in the direction given (degrees from +Y toward +X, as Angle counts).
+        /// </summary>
+        internal static GameRun.Script Attach(this GameRun.Script S, string Type, Vector Disc, double Degrees)
+        {
+            return S.Pick(Type)
+                .MoveToWorld(G => Disc + Dir(Degrees) * 0.3).LeftClick()
+                .MoveToWorld(G => Disc + Dir(Degrees) * 3).LeftClick();
+        }
+
+        internal static string Icon(string Type)
+        {
+            return ((ShipPart)Entity.Make(Type)).Icon;
+        }
+
+        internal static Vector Dir(double Degrees)
+        {
+            return (Vector)Angle.FromDegrees(Degrees);
+        }
+    }
+}
