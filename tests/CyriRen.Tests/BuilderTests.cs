@@ -97,6 +97,19 @@ namespace CyriRen.Tests
             File.WriteAllText("Ships.data", Ships);
         }
 
+        /// <summary>
+        /// The part panel, if one is open.
+        /// </summary>
+        static ShipPartGUI Panel(GameRun G)
+        {
+            return G.Find("ShipPartGUI") as ShipPartGUI;
+        }
+
+        static SBSelectBox Box(GameRun G, string Colour)
+        {
+            return G.World.Entities.OfType<SBSelectBox>().SingleOrDefault(B => B.Visible && B.Texture.ToString() == Colour);
+        }
+
         [Fact]
         public void ANewShipPicksItsCoreThenTheListShowsTheStock()
         {
@@ -285,6 +298,242 @@ namespace CyriRen.Tests
             Assert.Equal("There is no room for this piece at the selected location.", Message);
             Assert.NotEqual(0, DiscCount);
             Assert.True(Hidden);
+        }
+
+        [Fact]
+        public void TheRightButtonStepsBackOneStageAtATime()
+        {
+            List<string> Stages = new List<string>();
+            Action<GameRun> Record = G => Stages.Add((NewPart(G) == null ? "none" : NewPart(G).Visible ? "shown" : "hidden")
+                + " " + Discs(G).Length + " " + (Panel(G) == null ? "closed" : "open") + " " + G.Find("SaveShip").Visible);
+            NewCore()
+                .Pick("Cannon")
+                .MoveToWorld(G => new Vector(1.3, 0)).LeftClick()
+                .MoveToWorld(G => new Vector(1, 0) + Dir(90) * 3).Do(Record)
+                .RightClick().Do(Record)
+                .RightClick().Do(Record)
+                .MoveToWorld(G => new Vector(0.2, 0.1)).LeftClick().Do(Record)
+                .RightClick().Do(Record)
+                .Play();
+            Assert.Equal(new[] { "shown 0 open False", "hidden 2 open True", "none 0 closed True",
+                "none 0 open True", "none 0 closed True" }, Stages);
+        }
+
+        [Fact]
+        public void HoveringAPartMarksItAndAClickOpensItsPanel()
+        {
+            bool Yellow = false, White = false, Remove = false, CoreRemove = true;
+            string Kind = null, Name = null, Mass = null;
+            NewCore()
+                .Attach("Cannon", new Vector(1, 0), 90)
+                .MoveToWorld(G => new Vector(2.2, 0.1))
+                .Do(G => Yellow = Box(G, "Yellow") != null)
+                .LeftClick()
+                .Do(G => { Kind = Panel(G).GetType().Name; Name = Text(G, "ViewPartName"); Mass = Text(G, "ViewPartMass"); })
+                .Do(G => { White = Box(G, "White") != null; Remove = G.Find("VPRemove").Visible; })
+                .MoveToWorld(G => new Vector(0.2, 0.1)).LeftClick()
+                .Do(G => CoreRemove = G.Find("VPRemove").Visible)
+                .Play();
+            Assert.True(Yellow);
+            Assert.Equal("WeaponPartGUI", Kind);
+            Assert.Equal("Cannon", Name);
+            Assert.Equal("Mass: 1", Mass);
+            Assert.True(White);
+            Assert.True(Remove);
+            Assert.False(CoreRemove);
+        }
+
+        /// <summary>
+        /// A Rod that holds a Cannon further out cannot be removed; once the Cannon is removed and
+        /// back in stock, the Rod can go too.
+        /// </summary>
+        [Fact]
+        public void RemoveTakesThePartOffAndReturnsItToTheStock()
+        {
+            bool RodRemove = true, RodLater = false;
+            string Stock1 = null, Parts = null;
+            int Count = 0;
+            bool Closed = false;
+            NewCore()
+                .Attach("Rod", new Vector(1, 0), 90)
+                .Attach("Cannon", new Vector(3, 0), 90)
+                .MoveToWorld(G => new Vector(2, 0.1)).LeftClick()
+                .Do(G => RodRemove = G.Find("VPRemove").Visible)
+                .MoveToWorld(G => new Vector(4, 0.1)).LeftClick()
+                .Click("VPRemove")
+                .Do(G => { Count = Ship(G).DesignEntities.Count; Stock1 = Stock(G); Parts = Text(G, "PartCount"); Closed = Panel(G) == null; })
+                .MoveToWorld(G => new Vector(2, 0.1)).LeftClick()
+                .Do(G => RodLater = G.Find("VPRemove").Visible)
+                .Play();
+            Assert.False(RodRemove);
+            Assert.Equal(2, Count);
+            Assert.Contains("Cannon 2,", Stock1);
+            Assert.Contains("Rod 7,", Stock1);
+            Assert.Equal("2", Parts);
+            Assert.True(Closed);
+            Assert.True(RodLater);
+        }
+
+        /// <summary>
+        /// A Booster pointing back on the left gets drive 1 and turn 1 when attached; the panel's
+        /// buttons change both, and the markers follow.
+        /// </summary>
+        [Fact]
+        public void AnEnginesDriveAndTurnAreSetInItsPanel()
+        {
+            int[] Auto = null, Set = null;
+            bool Markers = false;
+            NewCore()
+                .Attach("Booster", new Vector(-1, 0), 180)
+                .MoveToWorld(G => new Vector(-1, -0.9)).LeftClick()
+                .Do(G => { Engine E = (Engine)Part(G, 1); Auto = new[] { E.DriveDir, E.DriveTurn }; })
+                .Click("DriveReverse")
+                .Click("TurnRight")
+                .Do(G => { Engine E = (Engine)Part(G, 1); Set = new[] { E.DriveDir, E.DriveTurn }; })
+                .Do(G => Markers = G.Find("DriveSelect").Location == G.Find("DriveReverse").Location
+                    && G.Find("TurnSelect").Location == G.Find("TurnRight").Location)
+                .Play();
+            Assert.Equal(new[] { 1, 1 }, Auto);
+            Assert.Equal(new[] { -1, -1 }, Set);
+            Assert.True(Markers);
+        }
+
+        [Fact]
+        public void AWeaponsAndATurboBoostsFireSlotAreSetInTheirPanels()
+        {
+            int Weapon = -1, Turbo = -1;
+            bool Marker = false;
+            NewCore()
+                .Attach("Cannon", new Vector(1, 0), 90)
+                .Attach("TurboBoost", new Vector(-1, 0), 180)
+                .MoveToWorld(G => new Vector(2.2, 0.1)).LeftClick()
+                .Click("Slot 2")
+                .Do(G => { Weapon = Part(G, 1).UseButton; Marker = G.Find("SlotSelect").Location == G.Find("Slot 2").Location; })
+                .MoveToWorld(G => new Vector(-1, -0.9)).LeftClick()
+                .Click("Slot 3")
+                .Do(G => Turbo = Part(G, 2).UseButton)
+                .Play();
+            Assert.Equal(2, Weapon);
+            Assert.True(Marker);
+            Assert.Equal(3, Turbo);
+        }
+
+        [Fact]
+        public void TheShipIsRenamedInTheNameField()
+        {
+            string Name = null;
+            bool Cursor = false, CursorAfter = true;
+            NewCore()
+                .Click("ShipName")
+                .Do(G => Cursor = G.Find("InputCursor").Visible)
+                .Press(Keys.Back).Press(Keys.Back).Press(Keys.Back).Press(Keys.Back)
+                .Type("Arrow 23")
+                .Press(Keys.Back)
+                .Press(Keys.Enter)
+                .Type("x")
+                .Do(G => { Name = Text(G, "ShipName"); CursorAfter = G.Find("InputCursor").Visible; })
+                .Play();
+            Assert.True(Cursor);
+            Assert.Equal("Arrow 2", Name);
+            Assert.False(CursorAfter);
+        }
+
+        [Fact]
+        public void TheStatsAndTheCentreOfMassFollowTheDesign()
+        {
+            List<string> Seen = new List<string>();
+            Action<GameRun> Record = G => Seen.Add(Text(G, "PartCount") + " " + Text(G, "Mass") + " " + Text(G, "Health") + " "
+                + G.Find("COMPointer").Texture.ToString().Replace("ShipBuilder.", ""));
+            NewCore().Do(Record)
+                .Attach("Cannon", new Vector(1, 0), 90).Do(Record)
+                .Attach("Cannon", new Vector(-1, 0), 270).Do(Record)
+                .Attach("MiniBlaster", new Vector(1, 0), 0).Do(Record)
+                .Play();
+            Assert.Equal(new[] { "1 2 20 COMGood", "2 3 40 COMRight", "3 4 60 COMGood", "4 4.5 75 COMRight" }, Seen);
+        }
+
+        /// <summary>
+        /// Save stores the plan, with each part's angle, fire slot (set here while the Cannon is
+        /// being placed) and engine drive and turn (set once the Booster is on), and Ship Select
+        /// then shows the ship; Ships.data is written when the game quits.
+        /// </summary>
+        [Fact]
+        public void SaveStoresThePlanAndShipSelectShowsTheShip()
+        {
+            bool Select = false, Edit = false;
+            string Shown = null;
+            NewCore()
+                .Pick("Cannon")
+                .Click("Slot 2")
+                .MoveToWorld(G => new Vector(1.3, 0)).LeftClick()
+                .MoveToWorld(G => new Vector(1, 0) + Dir(90) * 3).LeftClick()
+                .Attach("Booster", new Vector(-1, 0), 180)
+                .MoveToWorld(G => new Vector(-1, -0.9)).LeftClick()
+                .Click("DriveReverse")
+                .Click("TurnRight")
+                .Click("ShipName")
+                .Press(Keys.Back).Press(Keys.Back).Press(Keys.Back).Press(Keys.Back)
+                .Type("Dart")
+                .Press(Keys.Enter)
+                .Click("SaveShip")
+                .Wait(2)
+                .Do(G => { Select = G.SS != null && G.SB == null; Shown = (string)G.Find("Ship Name").Query("Text"); })
+                .Do(G => Edit = G.Find("EditShip").Visible)
+                .Play();
+            Assert.True(Select);
+            Assert.Equal("Dart", Shown);
+            Assert.True(Edit);
+            Assert.Equal(new[] { "Ship Dart", "Core 0 0 0 0 0 ", "Cannon 0 1 0 6 2 ", "Booster 0 0 0 12 0 -1 -1", "" },
+                File.ReadAllLines("Ships.data"));
+        }
+
+        [Fact]
+        public void CancelReturnsToShipSelectWithoutSaving()
+        {
+            bool Select = false;
+            string Shown = null;
+            int Ships = -1;
+            NewCore()
+                .Attach("Cannon", new Vector(1, 0), 90)
+                .Click("CancelShip")
+                .Wait(2)
+                .Do(G => { Select = G.SS != null && G.SB == null; Shown = (string)G.Find("Ship Name").Query("Text"); })
+                .Do(G => Ships = ShipFile.ShipList().Length)
+                .Play();
+            Assert.True(Select);
+            Assert.Equal("--New Ship--", Shown);
+            Assert.Equal(0, Ships);
+            // ShipFile's Changed flag is static and outlives an earlier test's save, so the file
+            // may have been written, but with no ship in it.
+            Assert.True(!File.Exists("Ships.data") || File.ReadAllText("Ships.data") == "");
+        }
+
+        /// <summary>
+        /// Edit builds the saved plan in the builder, with its name, stats and the stock left over,
+        /// and saving it unchanged writes the same plan back.
+        /// </summary>
+        [Fact]
+        public void EditLoadsTheSavedPlanIntoTheBuilder()
+        {
+            string[] Saved = { "Ship Dart", "Core 0 0 0 0 0 ", "Cannon 0 1 0 6 2 ", "Booster 0 0 0 12 0 -1 -1", "" };
+            File.WriteAllLines("Ships.data", Saved);
+            string Name = null, Parts = null, Left = null;
+            Vector Cannon = Vector.Empty;
+            int Slot = 0, Drive = 0;
+            EditFirst()
+                .Do(G => { Name = Text(G, "ShipName"); Parts = Text(G, "PartCount"); Left = Stock(G); })
+                .Do(G => { Cannon = Part(G, 1).Location; Slot = Part(G, 1).UseButton; Drive = ((Engine)Part(G, 2)).DriveDir; })
+                .Click("SaveShip")
+                .Wait(2)
+                .Play();
+            Assert.Equal("Dart", Name);
+            Assert.Equal("3", Parts);
+            Assert.Contains("Booster 1,", Left);
+            Assert.Contains("Cannon 1,", Left);
+            Assert.Equal(new Vector(2, 0), Cannon);
+            Assert.Equal(2, Slot);
+            Assert.Equal(-1, Drive);
+            Assert.Equal(Saved, File.ReadAllLines("Ships.data"));
         }
     }
 
