@@ -153,6 +153,10 @@ namespace CyriRen.Tests
             Assert.False(Down);
         }
 
+        /// <summary>
+        /// The stock's eleven types never fill the twelve slots, so the list is sent fourteen
+        /// entries, as ShipBuilderGUI sends the stock, to let the arrows scroll.
+        /// </summary>
         [Fact]
         public void ListDownScrollsOneRowAndTheSlotsThenPickFromThere()
         {
