@@ -61,7 +61,7 @@ namespace CyriRen
     class VoidplaneGravity : Entity
     {
         [MapProperty]
-        double Force = 20;
+        public double Force = 20;
         protected override void Init()
         {
             base.Init();
