@@ -24,6 +24,8 @@ class CyriRenPC : CyriRenObject
         CAM = C;
         HUD = H;
         Avatar = A;
+        // Every flight starts the camera at 80, so the zoom index starts at 2 again.
+        Zoom = 2;
         }
         
     public void GameEnd()
@@ -84,8 +86,9 @@ class CyriRenPC : CyriRenObject
         
         if (Event == "DebugShowCollisionMaps")
             {
-            // The first press creates the collision mapper and the second destroys it.
-            if (CM == null)
+            // The first press creates the collision mapper and the second destroys it. A mapper
+            // destroyed with the world at a screen change counts as none.
+            if (CM == null || CM.Destroyed)
                 CM = Universe.World.Make("CyriRenCollisionMapper");
             else
                 {
