@@ -83,6 +83,39 @@ namespace CyriRen.Tests
             }
 
             /// <summary>
+            /// Runs the check once a frame until it holds, so a step can wait on the game's own
+            /// clock rather than on a count of frames; after 5000 frames the step fails.
+            /// </summary>
+            internal Script Until(Func<GameRun, bool> Done)
+            {
+                int Frames = 0;
+                Action<GameRun> Step = null;
+                Step = G =>
+                {
+                    if (Done(G))
+                        return;
+                    if (++Frames > 5000)
+                        throw new TimeoutException("A step waited 5000 frames");
+                    // Back at the head of the queue, before the steps that follow it.
+                    Action<GameRun>[] Rest = Queue.ToArray();
+                    Queue.Clear();
+                    Queue.Enqueue(Step);
+                    foreach (Action<GameRun> R in Rest)
+                        Queue.Enqueue(R);
+                };
+                return Do(Step);
+            }
+
+            /// <summary>
+            /// Lets the world run for that many seconds of its own time.
+            /// </summary>
+            internal Script For(double Seconds)
+            {
+                double End = 0;
+                return Do(G => End = G.World.Time + Seconds).Until(G => G.World.Time >= End);
+            }
+
+            /// <summary>
             /// Moves the cursor to a GUI location (GUI units: 12 to the screen's height).
             /// </summary>
             internal Script MoveTo(Func<GameRun, Vector> Where)
