@@ -93,14 +93,14 @@ namespace CyriRen.Tests
             }
 
             /// <summary>
-            /// Waits, a frame at a time, until the condition holds; fails after 2000 frames.
+            /// Waits, a frame at a time, until the condition holds; fails after 5000 frames.
             /// </summary>
             internal Script Until(Func<GameRun, bool> Done)
             {
                 int Frames = 0;
                 return Do(G =>
                 {
-                    if (++Frames > 2000)
+                    if (++Frames > 5000)
                         throw new TimeoutException("The game never got there");
                     Again = !Done(G);
                 });
@@ -125,30 +125,6 @@ namespace CyriRen.Tests
                 for (int i = 0; i < Frames; i++)
                     Do(G => { });
                 return this;
-            }
-
-            /// <summary>
-            /// Runs the check once a frame until it holds, so a step can wait on the game's own
-            /// clock rather than on a count of frames; after 5000 frames the step fails.
-            /// </summary>
-            internal Script Until(Func<GameRun, bool> Done)
-            {
-                int Frames = 0;
-                Action<GameRun> Step = null;
-                Step = G =>
-                {
-                    if (Done(G))
-                        return;
-                    if (++Frames > 5000)
-                        throw new TimeoutException("A step waited 5000 frames");
-                    // Back at the head of the queue, before the steps that follow it.
-                    Action<GameRun>[] Rest = Queue.ToArray();
-                    Queue.Clear();
-                    Queue.Enqueue(Step);
-                    foreach (Action<GameRun> R in Rest)
-                        Queue.Enqueue(R);
-                };
-                return Do(Step);
             }
 
             /// <summary>
