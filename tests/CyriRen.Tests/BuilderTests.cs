@@ -17,11 +17,6 @@ namespace CyriRen.Tests
     [Collection("Engine")]
     public class BuilderTests : EngineDir
     {
-        public BuilderTests()
-        {
-            EntityDB.AddEntitySource(typeof(ShipSelect).Assembly.Location);
-        }
-
         /// <summary>
         /// The ship being built: the only DesignShip in the builder's world.
         /// </summary>

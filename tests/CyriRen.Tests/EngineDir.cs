@@ -27,6 +27,8 @@ namespace CyriRen.Tests
             Package.MakePackageList();
             EntityDB.AddEntitySource(typeof(Entity).Assembly.Location);
             EntityDB.AddEntitySource(typeof(EngineDir).Assembly.Location);
+            // The game's classes too: the test process is not the game's exe.
+            EntityDB.AddEntitySource(typeof(ShipSelect).Assembly.Location);
         }
 
         /// <summary>

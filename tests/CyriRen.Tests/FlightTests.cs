@@ -23,11 +23,6 @@ namespace CyriRen.Tests
         private static readonly string[] Twin = { "Core 0 0 0 0 0 ", "Booster 0 0 0 12 0 1 1", "Booster 0 1 0 12 0 1 -1" };
         private static readonly string[] Bare = { "Core 0 0 0 0 0 " };
 
-        public FlightTests()
-        {
-            EntityDB.AddEntitySource(typeof(ShipSelect).Assembly.Location);
-        }
-
         /// <summary>
         /// Saves the one ship in Ships.data and the map that Play opens (the map's entries, or
         /// the shipped map when there are none), and clicks Play on Ship Select.

@@ -40,7 +40,6 @@ namespace CyriRen.Tests
         /// </summary>
         static GUICanvas NewCanvas()
         {
-            EntityDB.AddEntitySource(typeof(GUICanvas).Assembly.Location);
             GUICanvas GUI = new GUICanvas(null);
             GUI.Scale = new Size(16, 12);
             return GUI;

@@ -13,11 +13,6 @@ namespace CyriRen.Tests
         /// </summary>
         private const string Flyer = "Ship Flyer\r\nCore 0 0 0 0 0 \r\nBooster 0 0 0 12 0 1 0\r\n\r\n";
 
-        public PauseTests()
-        {
-            EntityDB.AddEntitySource(typeof(ShipSelect).Assembly.Location);
-        }
-
         private static double Spin(GameRun G)
         {
             return (double)G.World.Entities.OfType<DesignShip>().Single().Rotation;

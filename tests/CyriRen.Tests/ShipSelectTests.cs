@@ -13,11 +13,6 @@ namespace CyriRen.Tests
         /// </summary>
         internal const string TwoShips = "Ship Alpha\r\nCore 0 0 0 0 0 \r\n\r\nShip Beta Two\r\nTriCore 0 0 0 0 0 \r\n\r\n";
 
-        public ShipSelectTests()
-        {
-            EntityDB.AddEntitySource(typeof(ShipSelect).Assembly.Location);
-        }
-
         internal static string Shown(GameRun G)
         {
             return (string)G.Find("Ship Name").Query("Text");
