@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace CyriRen
 {
@@ -71,9 +72,8 @@ namespace CyriRen
         #region Conversion
         public static Angle Parse(string S)
         {
-            // double.Parse follows the current culture, and ToString below does too, so saved
-            // values depend on locale.
-            try {return double.Parse(S);}
+            // Parsed and written in the invariant culture, so saved values do not depend on locale.
+            try {return double.Parse(S, CultureInfo.InvariantCulture);}
             catch
             {
                 LogFile.Write("Angle.Parse was unable to parse string " + S);
@@ -82,22 +82,23 @@ namespace CyriRen
         }
         public override string ToString()
         {
-            return Math.Round(A, 6).ToString();
+            return Math.Round(A, 6).ToString(CultureInfo.InvariantCulture);
         }
         public static Angle operator +(Angle A1, Angle A2) {return A1.A + A2.A;}
         public static Angle operator -(Angle A1, Angle A2) {return A1.A - A2.A;}
 
+        // The difference is wrapped into -PI..PI, so angles on either side of 0 compare equal.
         public static bool operator ==(Angle A1, Angle A2) {
-            return Math.Abs(A1.Normalized - A2.Normalized) < 1e-5;}
+            return Math.Abs(Math.IEEERemainder(A1.A - A2.A, Math.PI * 2)) < 1e-5;}
         public static bool operator !=(Angle A1, Angle A2) {
-            return Math.Abs(A1.Normalized - A2.Normalized) >= 1e-5;}
+            return Math.Abs(Math.IEEERemainder(A1.A - A2.A, Math.PI * 2)) >= 1e-5;}
 
         public override bool Equals(object o) { if (o == null || this.GetType() != o.GetType()) { return false; } return (Angle)o == this; }
         /// <summary>
-        /// The hash uses the raw value, so angles that compare equal, such as 0 and 2PI, may hash
-        /// differently.
+        /// Equality has a tolerance, so every angle hashes alike: angles that compare equal, such
+        /// as 0 and 2PI, must hash alike.
         /// </summary>
-        public override int GetHashCode() { return (int)A; }
+        public override int GetHashCode() { return 0; }
         #endregion
     }
 }

@@ -56,7 +56,7 @@ namespace CyriRen
         /// </summary>
         private static Resource ImportDirect(string FileName, ushort FileType)
         {
-            FileStream ImportReader = new FileStream(FileName, FileMode.Open);
+            FileStream ImportReader = new FileStream(FileName, FileMode.Open, FileAccess.Read);
             BinaryReader fileReader = new BinaryReader(ImportReader);
             MemoryStream mem = new MemoryStream();
             ImportReader.Seek(0, SeekOrigin.Begin);
@@ -119,7 +119,7 @@ namespace CyriRen
                 return new Resource(65535, null);                
             }
             // The image name is resolved relative to the description file's folder.
-            if ((Image == null) || (!File.Exists(Path.GetDirectoryName(FileName) + Path.DirectorySeparatorChar + Image)))
+            if ((Image == null) || (!File.Exists(Path.Combine(Path.GetDirectoryName(FileName), Image))))
             {
                 LogFile.Write("[File Importer] Grid Texture import failed: could not find linked image file.");
                 return new Resource(65535, null);
@@ -145,7 +145,7 @@ namespace CyriRen
             }
             // The image bytes follow straight after the last alias with no length prefix, so a
             // reader takes the rest of the stream as the image.
-            MemoryStream image = ImportDirect(Path.GetDirectoryName(FileName) + Path.DirectorySeparatorChar + Image, 1).Data;
+            MemoryStream image = ImportDirect(Path.Combine(Path.GetDirectoryName(FileName), Image), 1).Data;
             image.WriteTo(MemData);
             image.Close();
             // Copies into a fresh stream before closing the writer, since closing the BinaryWriter
@@ -199,8 +199,10 @@ namespace CyriRen
                                     CurrentSequence.LoopFrame = (ushort)(Loop + FrameList.Count);
                                 Sequences.Add(CurrentSequence);
                                 // Frames are only added when the sequence is kept, so a sequence
-                                // with no frames leaves no trace in the output.
+                                // with no frames leaves no trace in the output. Once added they are
+                                // cleared, so a later flush cannot add them again.
                                 FrameList.AddRange(CurrentFrames);
+                                CurrentFrames.Clear();
                             }
                         }
                         if (PValue.Length == 0)
@@ -338,9 +340,8 @@ namespace CyriRen
                     case "package":
                         if (PValue.Length != 1)
                             Package = "";
-                        // A package line with no value throws here, since PValue[0] is read
-                        // whatever the length.
-                        Package = PValue[0] + ".";
+                        else
+                            Package = PValue[0] + ".";
                         break;
                     case "image":
                         if (PValue.Length == 1)
@@ -352,7 +353,7 @@ namespace CyriRen
                         break;
                     case "unknown":
                         // The unknown glyph is stored under character code 0, and GetGlyph falls
-                        // back to glyph 0 for characters outside the table.
+                        // back to character 0's glyph for characters outside the table.
                         GlyphChars.Add(0);
                         if (PValue.Length == 3)
                         {
@@ -373,7 +374,13 @@ namespace CyriRen
                             Drops.Add(StandardDrop);
                         }
                         else
+                        {
+                            // A line that defines no glyph takes its character back out, and the
+                            // default unknown glyph is used.
+                            GlyphChars.RemoveAt(GlyphChars.Count - 1);
                             LogFile.Write("[File Importer] Importing Font: Improperly formatted line for 'unknown' character definition");
+                            break;
+                        }
                         DefinedUnknown = true;
                         break;
                     default:
@@ -404,7 +411,10 @@ namespace CyriRen
                                     Drops.Add(StandardDrop);
                                 }
                                 else
+                                {
+                                    GlyphChars.RemoveAt(GlyphChars.Count - 1);
                                     LogFile.Write("[File Importer] Importing Font: Improperly formatted line for character " + p.Name[0] + " definition");
+                                }
                             }
                         }
                         break;
@@ -418,9 +428,11 @@ namespace CyriRen
                 Widths.Add(StandardWidth);
                 Drops.Add(StandardDrop);
             }
-            // The table covers codes 0 to LargestIndex; characters never defined map to glyph 0. A
-            // duplicate character keeps the later glyph.
+            // The table covers codes 0 to LargestIndex; characters never defined map to the
+            // unknown glyph of character 0. A duplicate character keeps the later glyph.
             ushort[] Indexes = new ushort[LargestIndex + 1];
+            for (int i = 0; i < Indexes.Length; i++)
+                Indexes[i] = (ushort)GlyphChars.LastIndexOf(0);
             for (ushort i = 0; i < GlyphChars.Count; i++)
                 Indexes[GlyphChars[i]] = i;
             MemoryStream MemData = new MemoryStream();
@@ -455,13 +467,13 @@ namespace CyriRen
         private static Property[] ImportTabDelimitedProperties(string FileName)
         {
             List<Property> Properties = new List<Property>();
-            FileStream InputStream = new FileStream(FileName, FileMode.Open);
+            FileStream InputStream = new FileStream(FileName, FileMode.Open, FileAccess.Read);
             InputStream.Seek(0, SeekOrigin.Begin);
             StreamReader TextReader = new StreamReader(InputStream);
             string Line;
             while ((Line = TextReader.ReadLine()) != null)
             {
-                if (Line != "")
+                if (Line.Trim('\t') != "")
                 {
                     string[] Parts = Line.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
                     string[] remainder = new string[Parts.Length - 1];

@@ -64,6 +64,7 @@ namespace CyriRen
             if (FontResource.Type != 768)
             {
                 LogFile.Write("[Font] Loading font " + ResourceName + ": was given a Resource that was not a Font. Using default font.");
+                FontResource.Close();
                 return Default;
             }
             BinaryReader FontReader = new BinaryReader(FontResource.Data);
@@ -71,12 +72,13 @@ namespace CyriRen
             if (HeaderData[0] != 'π' || HeaderData[1] != '3' || FontReader.ReadUInt16() != 768)
             {
                 LogFile.Write("[Font] Loading font " + ResourceName + ": improper format of resource data. Using default font.");
-                // Returns 0 here rather than Default, unlike the other failure paths.
-                return 0;
+                FontReader.Close();
+                return Default;
             }
             if (FontReader.ReadByte() != 1)
             {
                 LogFile.Write("[Font]Loading font " + ResourceName + ": improper format of resource data. Bad version number. Using default font.");
+                FontReader.Close();
                 return Default;
             }
             FontGlyph[] NewGlyphs = new FontGlyph[FontReader.ReadUInt16()];
@@ -120,9 +122,10 @@ namespace CyriRen
         public static FontGlyph GetGlyph(string FontName, char Character)
         {
             int Index = Font.Load(FontName);
-            // Characters past the end of the index table fall back to glyph 0, the unknown glyph.
+            // Characters past the end of the index table fall back to character 0's glyph, the
+            // unknown glyph.
             if (Character >= Indexer[Index].Length)
-                return Glyphs[Index][0];
+                return Glyphs[Index][Indexer[Index][0]];
             return Glyphs[Index][Indexer[Index][Character]];
         }
         public static int GlyphCount(string FontName)

@@ -62,11 +62,11 @@ namespace CyriRen
                 }
                 string[] Parts = Input.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 // A line without a tab is stored under an empty name, and Close writes it back the
-                // same way.
-                if (Parts.Length == 1)
+                // same way. A name followed by a tab alone is a setting with an empty value.
+                if (Parts.Length == 1 && !Input.EndsWith("\t"))
                     CurrentSettings.Add(new Property(string.Empty, Parts[0]));
                 else
-                    CurrentSettings.Add(new Property(Parts[0], Parts[1]));
+                    CurrentSettings.Add(new Property(Parts[0], Parts.Length > 1 ? Parts[1] : string.Empty));
             }
             // The last group's settings are added even when there are none, so Groups and
             // Settings stay the same length.

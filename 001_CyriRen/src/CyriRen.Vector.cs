@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace CyriRen
 {
@@ -92,10 +93,9 @@ namespace CyriRen
         /// </summary>
         public bool Valid
         {
-            // Checks only X; Invalid sets both to NaN.
             get
             {
-                return !double.IsNaN(X);
+                return !double.IsNaN(X) && !double.IsNaN(Y);
             }
         }
         #endregion
@@ -137,8 +137,8 @@ namespace CyriRen
             string[] Parts = S.Split(new char[] { ',', 'x', 'X' });
             if (Parts.Length == 2)
             {
-                this.X = double.Parse(Parts[0]);
-                this.Y = double.Parse(Parts[1]);
+                this.X = double.Parse(Parts[0], CultureInfo.InvariantCulture);
+                this.Y = double.Parse(Parts[1], CultureInfo.InvariantCulture);
             }
             else
             {
@@ -179,7 +179,7 @@ namespace CyriRen
         /// <returns>A string converted from the vector in "x,y" format.</returns>
         public static explicit operator string(Vector V)
         {
-            return V.X + "," + V.Y;
+            return V.X.ToString(CultureInfo.InvariantCulture) + "," + V.Y.ToString(CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Converts a string to a vector.
@@ -238,7 +238,7 @@ namespace CyriRen
             {
                 string[] Parts = S.Split(new char[] { ',', 'x', 'X' });
                 if (Parts.Length == 2)
-                    return new Vector(double.Parse(Parts[0]), double.Parse(Parts[1]));
+                    return new Vector(double.Parse(Parts[0], CultureInfo.InvariantCulture), double.Parse(Parts[1], CultureInfo.InvariantCulture));
                 else
                 {
                     LogFile.Write("Vector.Parse was unable to parse string " + S);
@@ -256,13 +256,13 @@ namespace CyriRen
         /// </summary>
         public override string ToString()
         {
-            // Rounded to 6 places, matching the equality tolerance.
-            return Math.Round(X,6) + "," + Math.Round(Y,6);
+            // Rounded to 6 places, matching the equality tolerance, and in the invariant culture, so
+            // the comma only separates the two parts.
+            return Math.Round(X,6).ToString(CultureInfo.InvariantCulture) + "," + Math.Round(Y,6).ToString(CultureInfo.InvariantCulture);
         }
         public string ToStringShort()
         {
-            // The "#.###" format writes zero as an empty string, so (0,2) prints ",2".
-            return X.ToString("#.###") + "," + Y.ToString("#.###");
+            return X.ToString("0.###", CultureInfo.InvariantCulture) + "," + Y.ToString("0.###", CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Adds two vectors together.
@@ -359,8 +359,7 @@ namespace CyriRen
         /// <returns>True if vectors are equal.</returns>
         public static bool operator==(Vector V1, Vector V2)
         {
-            // Each component must differ by less than 1e-6, so equality is not transitive and does
-            // not agree with GetHashCode.
+            // Each component must differ by less than 1e-6, so equality is not transitive.
             return (Math.Abs(V1.X - V2.X) < 0.000001 
                 && Math.Abs(V1.Y - V2.Y) < 0.000001);
         }
@@ -397,8 +396,9 @@ namespace CyriRen
         }
         public override int GetHashCode()
         {
-            // Takes bits from the integer part only, so nearby vectors usually share a hash.
-            return (Int32)X ^ (Int32)((long)X >> 32) ^ ((Int32)Y ^ (Int32)((long)Y >> 32));
+            // Equality has a tolerance, so every vector hashes alike: vectors that compare equal
+            // must hash alike.
+            return 0;
         }
         #endregion
     }

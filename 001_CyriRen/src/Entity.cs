@@ -593,20 +593,21 @@ namespace CyriRen
             if (!Static && A.Mass > 0d)
             {
                 //factor out previous CoM
-                Vector pMass = A.Location.Normalized * (A.Location.Magnitude * A.Mass / (A.Mass + Mass));
+                Vector pMass = A.LocalLocation.Normalized * (A.LocalLocation.Magnitude * A.Mass / (A.Mass + Mass));
                 Mass += A.Mass;
                 foreach (Entity E in Children)
                     E.LocalLocation -= pMass;
+                // The Group moves onto the new centre of mass, so its children stay where they were.
+                LocalLocation += pMass * Scale + Rotation;
             }
 
             //update collision radius for distance calculations
             if (A.Shape != null)
             {
-                // Shape is in world space, so this radius is measured from the world origin rather
-                // than from the group.
+                // Shape is in world space, so the radius is measured from the group's Location.
                 foreach (Vector S in A.Shape)
-                    if (S.Magnitude > CollisionRadius)
-                        CollisionRadius = S.Magnitude;
+                    if ((S - Location).Magnitude > CollisionRadius)
+                        CollisionRadius = (S - Location).Magnitude;
             }
             else if ((A.LocalLocation + A.LocalLocation.Normalized * A.Radius).Magnitude > CollisionRadius)
                 CollisionRadius = (A.LocalLocation + A.LocalLocation.Normalized * A.Radius).Magnitude;
@@ -629,8 +630,8 @@ namespace CyriRen
                 if (E.Shape != null)
                 {
                     foreach (Vector S in E.Shape)
-                        if (S.Magnitude > CollisionRadius)
-                            CollisionRadius = S.Magnitude;
+                        if ((S - Location).Magnitude > CollisionRadius)
+                            CollisionRadius = (S - Location).Magnitude;
                 }
                 else if ((E.LocalLocation + E.LocalLocation.Normalized * E.Radius).Magnitude > CollisionRadius)
                     CollisionRadius = (E.LocalLocation + E.LocalLocation.Normalized * E.Radius).Magnitude;

@@ -490,17 +490,20 @@ namespace CyriRen
 
 		/// <summary>
 		/// Wheel deltas smaller than 100 in either direction are dropped. The flag is cleared at
-		/// the end of Update, so each notch produces one DOWN then one UP frame.
+		/// the end of Update, so each notch produces one DOWN then one UP frame, and a notch in the
+		/// very next frame starts from NONE so that it is a DOWN again.
 		/// </summary>
 		public void ScrollWheel(int Amount)
 		{
 			if(Amount > 100)
 			{
 				In[(int)0x04].RawState = true;
+				In[(int)0x04].State = KeyState.IN_NONE;
 			}
 			else if(Amount < -100)
 			{
 				In[(int)0x05].RawState = true;
+				In[(int)0x05].State = KeyState.IN_NONE;
 			}
 		}
 

@@ -36,7 +36,7 @@ namespace CyriRen {
 				return false;
 			return (Mesh)o == this;
 		}
-		public override int GetHashCode() { return Index * 255 + Length; }
+		public override int GetHashCode() { return Name == null ? 0 : Name.GetHashCode(); }
 		public override string ToString() { return Name; }
 
 		public bool Valid { get { return Name != null && Name != string.Empty; } }

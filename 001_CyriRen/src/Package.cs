@@ -228,11 +228,14 @@ namespace CyriRen
             }
 
             string CachedFile = string.Empty;
-            // With no break, the last package of a given name in the list wins.
+            // The first package of a given name in the list wins, as in GetResourceType.
             for (int i = 0; i < PackageList.Length / 2; i++)
             {
                 if (PackageList[0, i] == Pack[0])
+                {
                     CachedFile = PackageList[1, i];
+                    break;
+                }
             }
 
             if (CachedFile == string.Empty)
@@ -582,7 +585,6 @@ namespace CyriRen
             else
             {
                 PackageTableEntry[] Entries = GetSourceEntries(PackageName);
-                string PackageActualName = Path.GetFileNameWithoutExtension(PackageName);
                 FileStream Output;
                 BinaryWriter Stream;
                 try
@@ -599,6 +601,7 @@ namespace CyriRen
                 Stream.Write(-1L);
                 Stream.Write(-1L);
                 bool FoundEntry = false;
+                FileStream Source = new FileStream(PackageName, FileMode.Open, FileAccess.Read);
                 for (int i = 0; i < Entries.Length; i++)
                 {
                     // The matching entry's data is replaced in place, keeping its slot and order
@@ -616,15 +619,15 @@ namespace CyriRen
                     // A BAD entry has no data to copy; it is kept as it was.
                     if (Entries[i].Type == ResourceTypes.BAD)
                         continue;
-                    // Every other resource is re-read from the existing package through its
-                    // package.resource name, so the package must be reachable by that name in the
-                    // package list.
-                    Resource R = GetResource(PackageActualName + "." + Entries[i].Name);
+                    // Every other resource is copied from the existing package file itself, so it
+                    // need not be reachable through the package list.
+                    byte[] Data = new byte[Entries[i].Length];
+                    Source.Seek(Entries[i].Position, SeekOrigin.Begin);
+                    Source.Read(Data, 0, Data.Length);
                     Entries[i].Position = Output.Position;
-                    Entries[i].Length = R.Data.Length;
-                    R.Data.WriteTo(Output);
-                    R.Close();
+                    Output.Write(Data, 0, Data.Length);
                 }
+                Source.Close();
 
                 PackageTableEntry NewEntry = new PackageTableEntry();
                 // A resource not already present is appended after all existing data and written

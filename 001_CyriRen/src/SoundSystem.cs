@@ -32,7 +32,7 @@ namespace CyriRen
         public byte PlaySound(string FileName)
         {
             // Handles wrap from 255 back to 1, skipping 0 so that 0 can mean failure; a wrapped
-            // handle replaces the voice stored in that slot.
+            // handle disposes of the voice stored in that slot and replaces it.
             WaveIndex++;
             if (WaveIndex == 0)
                 WaveIndex = 1;
@@ -49,8 +49,12 @@ namespace CyriRen
             // does not wait for more data.
             aBuffer.Flags = BufferFlags.EndOfStream;
 
+            if (Waves[WaveIndex] != null)
+                Waves[WaveIndex].Dispose();
             Waves[WaveIndex] = new SourceVoice(device, fileRaw.Format);
             Waves[WaveIndex].SubmitSourceBuffer(aBuffer);
+            // The voice has read the data at submit, so the sound's stream is released now.
+            fileRaw.Close();
             Waves[WaveIndex].Start();
             return WaveIndex;
         }
@@ -85,13 +89,13 @@ namespace CyriRen
                 // Rewinds first, because the resource stream may not be at its start when it is
                 // handed over.
                 Res.Data.Seek(0, SeekOrigin.Begin);
+                // The WaveStream reads from the resource's data, which stays open until PlaySound has
+                // submitted it.
                 soundOutput = new WaveStream(Res.Data);
-                // The resource is closed only after WaveStream is built, so the header is parsed
-                // from the still-open data.
-                Res.Close();
             }
             catch
             {
+                Res.Close();
                 Log("Warning: Failed to process sound " + ResourceName);
                 return null;
             }

@@ -59,13 +59,12 @@ namespace CyriRen
             // Eight reserved bytes are skipped so the reader reaches the sequence table.
             long padding = RReader.ReadInt64();
 
-            // The name is recorded before the tables are read, so the three arrays must all grow
-            // together or later indices will mismatch.
+            // The three arrays must all grow together or later indices will mismatch, so none is
+            // replaced before both tables are read.
             string[] NewSets = new string[Sets.Length + 1];
             for (int i = 0; i < Sets.Length; i++)
                 NewSets[i] = Sets[i];
             NewSets[Sets.Length] = ResourceName;
-            Sets = NewSets;
 
             AnimationSequence[] Seqs = new AnimationSequence[(int)CountSequences];
             for (int i = 0; i < CountSequences; i++)
@@ -82,7 +81,6 @@ namespace CyriRen
             for (int i = 0; i < Sequences.Length; i++)
                 NSeqs[i] = Sequences[i];
             NSeqs[Sequences.Length] = Seqs;
-            Sequences = NSeqs;
 
             AnimationFrame[] Fms = new AnimationFrame[(int)CountFrames];
             for (int i = 0; i < CountFrames; i++)
@@ -96,6 +94,8 @@ namespace CyriRen
                 NFms[i] = Frames[i];
             NFms[Frames.Length] = Fms;
 
+            Sets = NewSets;
+            Sequences = NSeqs;
             Frames = NFms;
 
             R.Close();

@@ -93,8 +93,8 @@ namespace CyriRen
         }
         public override int GetHashCode()
         {
-            // The hash uses Index and GridID, not Name, so equal textures can hash differently.
-            return (Index * 255) + GridID;
+            // The hash uses Name alone, as equality does.
+            return Name == null ? 0 : Name.GetHashCode();
         }
         public override string ToString()
         {

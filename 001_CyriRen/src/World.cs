@@ -547,9 +547,10 @@ namespace CyriRen
 
 			if(A.Shape == null && B.Shape == null)
             {
-                // For circle against circle, the normal points from A toward B. Example: A at
-                // (0,0) with r 2 and B at (3,0) with r 2 give radius points 2 and 1, a contact at
-                // 1.5, and a depth of 1.
+                // For circle against circle, the normal is returned pointing from B toward A, as in
+                // the other cases, so pushing A out along it moves A away. Example: A at (0,0) with
+                // r 2 and B at (3,0) with r 2 give radius points 2 and 1, a contact at 1.5, a
+                // normal of (-1,0) and a depth of 1.
                 Vector AOrigin = B.Location - A.Location;
                 Vector AOriginN = AOrigin.Normalized;
                 Vector AOriginT = AOriginN.Perp;
@@ -558,7 +559,7 @@ namespace CyriRen
                 Vector CofIntersect = (RadiusPointA + RadiusPointB) / 2;
                 double Depth = (RadiusPointB - RadiusPointA).Magnitude;
 
-				return new Vector[4]{CofIntersect, AOriginN, AOriginT, new Vector(Depth + 0.001, 0)};
+				return new Vector[4]{CofIntersect, AOriginN * -1, AOriginT, new Vector(Depth + 0.001, 0)};
 			}
 			else if (A.Shape == null)
 				return CircleShapeCollide(A.Location, A.Radius, B.Shape);

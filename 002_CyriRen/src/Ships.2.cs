@@ -343,8 +343,9 @@ namespace CyriRen
                     AA[i].LoadOption(i2 - 6, a[i2]);
 
                 // Attach is called for every part as it is built, so link matching in AddToLinks
-                // sees only the parts added before it.
-                Attach(AA[i], AA[i].Location, AA[i].Rotation);
+                // sees only the parts added before it. The ship moves onto its centre of mass as
+                // parts come, so the place is given relative to it.
+                Attach(AA[i], AA[i].Location - Location, AA[i].Rotation);
             }
 
             // World is assigned and Deploy run only after every part is attached, so parts that

@@ -1,5 +1,6 @@
 namespace CyriRen.Tests
 {
+    using System.Collections.Generic;
     using System.IO;
     using Xunit;
 
@@ -67,6 +68,42 @@ namespace CyriRen.Tests
             Assert.False(CollisionTester.CircleShapeOverlap(new Vector(1, 1), 0.6, S));
             Assert.True(CollisionTester.CircleShapeOverlap(new Vector(1, 1), 0.8, S));
             Assert.True(CollisionTester.CircleShapeOverlap(Vector.Empty, 0.1, S));
+        }
+
+        /// <summary>
+        /// A ball moving into a static ball is turned back and pushed out away from it.
+        /// </summary>
+        [Fact]
+        public void AMovingBallBouncesOffAStaticBall()
+        {
+            World W = new World(null);
+            TestBody Still = (TestBody)W.Make("TestBody", null, new Vector(1.5, 0), 0);
+            Still.SetRadius(1);
+            Still.Static = true;
+            TestBody Mover = (TestBody)W.Make("TestBody", null, Vector.Empty, 0);
+            Mover.SetRadius(1);
+            Mover.Mass = 1;
+            Mover.Velocity = new Vector(1, 0);
+
+            W.Update(0.001);
+
+            Assert.True(Mover.Velocity.X < 0);
+            Assert.True(Mover.Location.X < -0.4);
+        }
+
+        /// <summary>
+        /// Meshes are equal by name, so they must hash alike whatever their slot.
+        /// </summary>
+        [Fact]
+        public void EqualMeshesHashAlike()
+        {
+            Mesh A = "hull";
+            Mesh B = "hull";
+            B.Index = 3;
+            B.Length = 12;
+
+            Assert.Equal(A, B);
+            Assert.Contains(B, new HashSet<Mesh> { A });
         }
 
         /// <summary>

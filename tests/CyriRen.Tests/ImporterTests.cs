@@ -11,7 +11,8 @@ namespace CyriRen.Tests
         {
             byte[] Image = { 137, 80, 78, 71, 1, 2, 3 };
             Write("tiles.png", Image);
-            string Grid = Write("tiles.p3grid", "Image\ttiles.png\nSize\t2\t3\nAlias\t0\tgrass\nAlias\t5\twater\nAlias\t6\toutside\n");
+            // A line of tabs alone is blank.
+            string Grid = Write("tiles.p3grid", "Image\ttiles.png\nSize\t2\t3\n\t\t\nAlias\t0\tgrass\nAlias\t5\twater\nAlias\t6\toutside\n");
             Assert.True(Package.Save("world.p3pkg", new[] { "tiles" }, new[] { Grid }));
             Package.MakePackageList();
 
@@ -53,7 +54,7 @@ namespace CyriRen.Tests
         {
             string FontFile = Write("letters.p3font",
                 "Package\tfonts\nImage\tletters\nWidth\t0.5\nVertical Offset\t0.25\n" +
-                "Unknown\tq\nA\ta\nB\tb\t0.75\nC\tc\t0.625\t0.125\n");
+                "Unknown\tq\nA\ta\nD\nB\tb\t0.75\nC\tc\t0.625\t0.125\n");
 
             FontGlyph A = Font.GetGlyph(FontFile, 'A');
             FontGlyph C = Font.GetGlyph(FontFile, 'C');
@@ -62,6 +63,7 @@ namespace CyriRen.Tests
             Assert.Equal(0.5, A.Width);
             Assert.Equal(0.25, A.VerticalOffset);
             Assert.Equal(0.75, Font.GetGlyph(FontFile, 'B').Width);
+            Assert.Equal("fonts.letters.b", (string)Font.GetGlyph(FontFile, 'B').Texture);
             Assert.Equal(new[] { 0.625, 0.125 }, new[] { C.Width, C.VerticalOffset });
             // Characters without a glyph, inside or past the table, get the unknown glyph.
             Assert.Equal("fonts.letters.q", (string)Font.GetGlyph(FontFile, '@').Texture);

@@ -86,20 +86,25 @@ namespace CyriRen.Tests
 
         /// <summary>
         /// A source that fails to load leaves a BAD entry in the package; replacing another
-        /// resource of that package must carry the BAD entry over rather than read its data.
+        /// resource of that package must carry the BAD entry over rather than read its data, and
+        /// copy the others from the package file, which need not be in the package list.
         /// </summary>
         [Fact]
-        public void SaveResourceKeepsABadEntry()
+        public void SaveResourceKeepsABadEntryAndTheOthers()
         {
             string HullFile = Write("hull.png", Hull);
-            Assert.True(Package.Save("pics.p3pkg", new[] { "hull", "lost" }, new[] { HullFile, Path.Combine(Dir, "lost.png") }));
-            Package.MakePackageList();
-            Assert.Equal(ResourceTypes.BAD, Package.GetResource("pics.lost").Type);
+            string BoomFile = Write("boom.wav", Boom);
+            string Spare = Path.Combine(Dir, "spare", "pics.p3pkg");
+            Directory.CreateDirectory(Path.GetDirectoryName(Spare));
+            Assert.True(Package.Save(Spare, new[] { "hull", "lost", "boom" }, new[] { HullFile, Path.Combine(Dir, "lost.png"), BoomFile }));
 
-            Assert.True(Package.SaveResource("pics.p3pkg", "hull", new Resource(1, new MemoryStream(Boom))));
+            Assert.True(Package.SaveResource(Spare, "hull", new Resource(1, new MemoryStream(Boom))));
 
+            Package.AddPackageToList(Spare);
             Assert.Equal(Boom, Bytes(Package.GetResource("pics.hull")));
-            Assert.Equal(new[] { "pics.hull", "pics.[BAD]lost" }, Package.GetResourceList("pics"));
+            Assert.Equal(Boom, Bytes(Package.GetResource("pics.boom")));
+            Assert.Equal(ResourceTypes.BAD, Package.GetResource("pics.lost").Type);
+            Assert.Equal(new[] { "pics.hull", "pics.[BAD]lost", "pics.boom" }, Package.GetResourceList("pics"));
         }
 
         [Fact]

@@ -110,7 +110,7 @@ namespace CyriRen.Tests
         {
             Assert.True(Package.Save("sfx.p3pkg", new[] { "boom" }, new[] { Write("boom.wav", Wave()) }));
             byte Handle = 0;
-            bool Started = false, Stopped = false;
+            bool Started = false, Stopped = false, Replaced = false;
             int Rate = 0;
 
             StepUniverse.Play(StepUniverse.Do(U =>
@@ -120,12 +120,18 @@ namespace CyriRen.Tests
                 Rate = Voice(U, Handle).Format.SamplesPerSecond;
                 U.StopSound(Handle);
                 Stopped = !Voice(U, Handle).Playing;
+                // 255 more sounds bring the handles round to the same slot again.
+                SourceVoice First = Voice(U, Handle);
+                for (int i = 0; i < 255; i++)
+                    U.PlaySound("sfx.boom");
+                Replaced = First.Disposed && Voice(U, Handle) != First;
             }));
 
             Assert.NotEqual(0, Handle);
             Assert.True(Started);
             Assert.Equal(22050, Rate);
             Assert.True(Stopped);
+            Assert.True(Replaced);
         }
 
         /// <summary>
@@ -146,6 +152,23 @@ namespace CyriRen.Tests
 
             Assert.Equal(0, Missing);
             Assert.Equal(0, Broken);
+        }
+
+        /// <summary>
+        /// A first run writes the engine's default settings, in which F4 quits.
+        /// </summary>
+        [Fact]
+        public void TheDefaultSettingsQuitOnF4()
+        {
+            bool Ran = false;
+
+            StepUniverse.Play(
+                StepUniverse.Press(Keys.F4),
+                StepUniverse.Do(U => { }),
+                StepUniverse.Do(U => Ran = true));
+
+            Assert.False(Ran);
+            Assert.Contains("System Exit\tF4", File.ReadAllText(IniName));
         }
 
         /// <summary>

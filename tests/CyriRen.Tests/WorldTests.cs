@@ -1,6 +1,9 @@
 namespace CyriRen.Tests
 {
+    using System;
+    using System.Globalization;
     using System.IO;
+    using System.Threading;
     using Xunit;
 
     [Collection("Engine")]
@@ -145,6 +148,54 @@ namespace CyriRen.Tests
             Assert.Equal("Moved", Played.Entities[1].Name);
             Assert.Equal(new Vector(-1, 0), Played.Entities[1].Location);
             Assert.Equal(8.3f, ((TestBody)Played.Entities[0]).Health);
+        }
+
+        /// <summary>
+        /// A Group away from the origin moves onto the centre of mass of its children, which stay
+        /// where they were, and its radius is measured from itself.
+        /// </summary>
+        [Fact]
+        public void AGroupKeepsItsChildrenInPlaceAndMeasuresItsRadiusFromItself()
+        {
+            World W = new World(null);
+            Group G = (Group)W.Make("Group", null, new Vector(10, 0), 0);
+            TestBody A = (TestBody)W.Make("TestBody", null, Vector.Empty, 0);
+            A.SetShape(TestBody.Square);
+            A.Mass = 1;
+            TestBody B = (TestBody)W.Make("TestBody", null, Vector.Empty, 0);
+            B.SetShape(TestBody.Square);
+            B.Mass = 1;
+
+            G.Attach(A, new Vector(2, 0), 0);
+            Assert.Equal(new Vector(12, 0), A.Location);
+            Assert.Equal(Math.Sqrt(0.5), G.Radius, 6);
+            G.Attach(B, new Vector(2, 0), 0);
+            Assert.Equal(new Vector(12, 0), A.Location);
+            Assert.Equal(new Vector(14, 0), B.Location);
+            Assert.Equal(new Vector(13, 0), G.Location);
+
+            G.Detach(B);
+            Assert.Equal(Math.Sqrt(2.5), G.Radius, 6);
+        }
+
+        /// <summary>
+        /// Under a culture whose decimal separator is a comma, a vector's text still reads back.
+        /// </summary>
+        [Fact]
+        public void VectorTextReadsBackUnderACommaCulture()
+        {
+            CultureInfo Old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Vector V = new Vector(1.5, -2.25);
+                Assert.Equal(V, Vector.Parse(V.ToString()));
+                Assert.Equal(V, (Vector)(string)V);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = Old;
+            }
         }
 
         [Fact]
