@@ -186,6 +186,7 @@ namespace CyriRen
             ShipFile.Close();
             
             if (SS != null) { SS.Destroy(); SS = null; }
+            if (SB != null) { SB.Destroy(); SB = null; }
             if (PauseMenu != null) { PauseMenu.Destroy(); PauseMenu = null; }
             if (HUD != null) { HUD.Destroy(); HUD = null; }
         }

@@ -248,6 +248,8 @@ namespace CyriRen
                {
                   this.Log("MakeFromPlan Error: Part #"+a+" has invalid parent index");
                   Clear();
+                  Location = OL;
+                  Rotation = OA;
                   return;
                }
                int Par = int.Parse(plLines[1]);
@@ -294,8 +296,8 @@ namespace CyriRen
          ShipPlan = new List<ShipPlanEntry>();
 
          // The root gets parent 0 and zero points; the loader skips these fields for the first
-         // line.
-         AddToPlan((DesignEntities[0]) as ShipPart, 0,0,0,0);
+         // line, but reads its use button.
+         AddToPlan((DesignEntities[0]) as ShipPart, 0,0,0,(DesignEntities[0] as ShipPart).UseButton);
 
          List<string> Out = new List<string>();
 

@@ -241,23 +241,34 @@ namespace CyriRen
 		public override bool MoveUpEvent (string Target)
 			{
 			// Moving up steps back one row in the same column. The check for more than 1 keeps the
-			// index from going below 0.
-			if (SelectionIndex>1) Select(SelectionIndex-2);
+			// index from going below 0. Select takes a slot, so from the top row the list scrolls
+			// up one row instead.
+			if (SelectionIndex>1)
+				{
+				if (RelativeIndex<2) Scroll(-2);
+				else RelativeIndex-=2;
+				Select(RelativeIndex);
+				}
 			return true;
 			}
 
 		public override bool MoveDownEvent (string Target)
 			{
-			// Moving down steps one row only if an entry exists two places further on.
+			// Moving down steps one row only if an entry exists two places further on; from the
+			// bottom row the list scrolls down one row instead.
 			if (SelectionIndex < Entries.Count - 2)
-				Select(SelectionIndex+2);
+				{
+				if (RelativeIndex>=VisibleEntries-2) Scroll(2);
+				else RelativeIndex+=2;
+				Select(RelativeIndex);
+				}
 			return true;
 			}
 
 		public override bool MoveLeftEvent (string Target)
 			{
 			// Moving left is only allowed from the right column, which holds the odd indexes.
-			if (SelectionIndex>0 && (SelectionIndex%2)==1) Select(SelectionIndex-1);
+			if (SelectionIndex>0 && (SelectionIndex%2)==1) Select(RelativeIndex-1);
 			return true;
 			}
 
@@ -265,7 +276,7 @@ namespace CyriRen
 			{
 			// Moving right is only allowed from the left column, and only if the next entry
 			// exists.
-			if (SelectionIndex<Entries.Count-1 && (SelectionIndex%2)==0) Select(SelectionIndex+1);
+			if (SelectionIndex<Entries.Count-1 && (SelectionIndex%2)==0) Select(RelativeIndex+1);
 			return true;
 			}
 		

@@ -196,9 +196,15 @@ namespace CyriRen
         public override bool MoveUpEvent(string Target)
         {
             // Up and down move by one row, two entries; in the top row or on the last row nothing
-            // changes.
+            // changes. Select takes a slot, so from the top shown row the list scrolls instead.
             if (SelectionIndex > 1)
-                Select(SelectionIndex - 2);
+            {
+                if (RelativeIndex < 2)
+                    Scroll(-2);
+                else
+                    RelativeIndex -= 2;
+                Select(RelativeIndex);
+            }
 
             return true;
         }
@@ -207,7 +213,13 @@ namespace CyriRen
             // With 5 entries, index 2 can move to 4 but index 3 cannot, because 3 < 5 - 2 is
             // false.
             if (SelectionIndex < Entries.Count - 2)
-                Select(SelectionIndex + 2);
+            {
+                if (RelativeIndex >= VisibleEntries - 2)
+                    Scroll(2);
+                else
+                    RelativeIndex += 2;
+                Select(RelativeIndex);
+            }
 
             return true;
         }
@@ -216,7 +228,7 @@ namespace CyriRen
             // Only odd (right-column) entries can move left, and only to their partner in the same
             // row.
             if (SelectionIndex > 0 && SelectionIndex % 2 == 1 )
-                Select(SelectionIndex - 1);
+                Select(RelativeIndex - 1);
 
             return true;
         }
@@ -225,7 +237,7 @@ namespace CyriRen
             // Only even entries can move right, and the last entry stays put if it has no
             // right-hand partner.
             if (SelectionIndex < Entries.Count - 1 && SelectionIndex % 2 == 0 )
-                Select(SelectionIndex + 1);
+                Select(RelativeIndex + 1);
 
             return true;
         }

@@ -32,8 +32,8 @@ namespace CyriRen
 				    }
 				    
 				// For example, a shape spanning (-1,-2) to (3,2) gives a left edge at (-1,0) of
-				// length 4 and a top edge at (1,-2) of length 4. These are local coordinates,
-				// offset by Location.
+				// length 4 and a top edge at (1,-2) of length 4. Shape is in world coordinates,
+				// so the edges are too.
 				PartSizes[0] = Bottom-Top;
 				PartLocations[0] = new Vector(Left, (Top+Bottom)/2);
 				PartSizes[1] = Right-Left;

@@ -145,7 +145,7 @@ namespace CyriRen
             Entity shot = World.Make(TypeName,
                 null,
                 Location + (OLoc + Rotation),
-                OAng - Rotation,
+                OAng + Rotation,
                 tempVel
             );
             // Source is set to the part's Parent rather than the part, so shots pass through the
@@ -314,6 +314,8 @@ namespace CyriRen
         {
             MakeShot("CannonShot",
                 new Vector(0, 1.0), 0, 12);
+            if (Flash != null)
+                Flash.PlayAnimation("Blaster Flash");
         }
         public override void Deploy()
         {

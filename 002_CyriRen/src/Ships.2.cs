@@ -322,6 +322,8 @@ namespace CyriRen
                     {
                         Log("MakeFromPlan Error: Part #" + i + " has invalid parent index");
                         Clear();
+                        Location = FLoc;
+                        Rotation = FRot;
                         return;
                     }
                     int parent = int.Parse(a[1]);
@@ -504,8 +506,9 @@ namespace CyriRen
         }
         /// <summary>
         /// Builds a throwaway part to read its Icon and ListOrder, then destroys it. Parts stay
-        /// sorted by ListOrder. An existing entry of the same type gets its quantity merged in, and
-        /// otherwise the new entry goes before the first entry with an equal or larger ListOrder.
+        /// sorted by ListOrder. An existing entry of the same type, wherever it is, gets its quantity
+        /// merged in, and otherwise the new entry goes before the first entry with an equal or
+        /// larger ListOrder.
         /// </summary>
         public void AddPart(string TypeName, int Quantity)
         {
@@ -526,7 +529,7 @@ namespace CyriRen
                     Parts[i] = S;
                     return;
                 }
-                else if (Parts[i].ListOrder >= S.ListOrder)
+                else if (Parts[i].ListOrder >= S.ListOrder && !Parts.Exists(P => P.TypeName == S.TypeName))
                 {
                     Parts.Insert(i, S);
                     return;
@@ -729,9 +732,9 @@ namespace CyriRen
                         }
                         else
                             shp.Add(temp);
-                // Flushes the last ship's parts. A last ship with no part lines adds no entry,
-                // which leaves ShipParts shorter than Ships.
-                if (shp.Count > 0)
+                // Flushes the last ship's parts, even when it has no part lines, so ShipParts
+                // stays as long as Ships.
+                if (ShNa.Count > Shps.Count)
                 {
                     Shps.Add(shp.ToArray());
                     shp.Clear();

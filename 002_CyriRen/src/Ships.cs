@@ -35,7 +35,7 @@ namespace CyriRen
             Entity shot = World.Make(TypeName,
                 null,
                 Location + (OLoc+Rotation),
-                OAng - Rotation,
+                OAng + Rotation,
                 tempVel
             );
             // Only EnergyProjectile shots get a Source, which makes them ignore collisions with

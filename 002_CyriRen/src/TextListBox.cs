@@ -104,10 +104,15 @@ namespace CyriRen
 
     public override bool MoveUpEvent(string Event)
     {
-      // Keyboard moves stop at the list ends and never wrap.
+      // Keyboard moves stop at the list ends and never wrap. Select takes a row, so from the top
+      // row the list scrolls up one instead.
       if (SelectionIndex > 0)
       {
-        Select(SelectionIndex - 1);
+        if (RelativeIndex == 0)
+          Scroll(-1);
+        else
+          RelativeIndex--;
+        Select(RelativeIndex);
       }
       return true;
     }
@@ -116,7 +121,11 @@ namespace CyriRen
     {
       if (SelectionIndex < Entries.Count - 1)
       {
-        Select(SelectionIndex + 1);
+        if (RelativeIndex == VisibleEntries - 1)
+          Scroll(1);
+        else
+          RelativeIndex++;
+        Select(RelativeIndex);
       }
       return true;
     }

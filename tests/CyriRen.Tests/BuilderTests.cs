@@ -343,6 +343,21 @@ namespace CyriRen.Tests
         }
 
         /// <summary>
+        /// A part type given to the stock again merges into its entry, even behind another type
+        /// of the same list order, as the TriCore stands behind the Rod.
+        /// </summary>
+        [Fact]
+        public void AStockedPartTypeAddedAgainMergesIntoItsEntry()
+        {
+            ShipBuilderInventory Stock = new ShipBuilderInventory(null);
+            Stock.AddPart("TriCore");
+            Stock.AddPart("Rod");
+            Stock.AddPart("TriCore");
+
+            Assert.Equal(new[] { "Rod 1", "TriCore 2" }, Stock.List.Select(P => P.TypeName + " " + P.Quantity));
+        }
+
+        /// <summary>
         /// A Rod that holds a Cannon further out cannot be removed; once the Cannon is removed and
         /// back in stock, the Rod can go too.
         /// </summary>

@@ -218,6 +218,8 @@ namespace CyriRen.Tests
             Assert.Equal(new[] { "BlasterShot -17,10" }, Shots[1].Select(Shot));
             Assert.Equal(new[] { "CannonShot 0,-12" }, Shots[2].Select(Shot));
             Assert.Equal(new[] { "BlasterShot -5,19", "BlasterShot 0,20", "BlasterShot 5,19" }, Shots[3].OrderBy(E => E.Velocity.X).Select(Shot));
+            // Each shot faces the way it flies.
+            Assert.All(Seen, E => Assert.Equal(0, Math.IEEERemainder((Angle)E.Velocity - E.Rotation, 2 * Math.PI), 2));
         }
 
         [Fact]

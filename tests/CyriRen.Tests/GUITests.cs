@@ -23,6 +23,16 @@ namespace CyriRen.Tests
         }
 
         /// <summary>
+        /// The game's text list, with entries given by the test.
+        /// </summary>
+        class TestTextList : TextListBox
+        {
+            public void Fill(params string[] Items) { Entries.AddRange(Items); }
+            public void ScrollBy(int Delta) { Scroll(Delta); }
+            public int Visible { set { VisibleEntries = value; } }
+        }
+
+        /// <summary>
         /// Records the clicks that bubble up to it.
         /// </summary>
         class ClickLog : GUIGroup
@@ -107,6 +117,28 @@ namespace CyriRen.Tests
             Assert.Equal("b", List.Query("Selection"));
             List.Command("Index", -1);
             Assert.Null(List.Query("Selection"));
+        }
+
+        /// <summary>
+        /// In a scrolled text list the arrow keys move the selection one entry, and scroll the
+        /// list past its shown rows.
+        /// </summary>
+        [Fact]
+        public void ArrowKeysMoveOneEntryInAScrolledTextList()
+        {
+            TestTextList List = new TestTextList { GUI = NewCanvas(), Visible = 2 };
+            List.Fill("a", "b", "c", "d", "e");
+            List.ScrollBy(2);
+            List.Command("Index", 0);
+
+            List.MoveDownEvent("");
+            Assert.Equal("d", List.Query("Selection"));
+            List.MoveDownEvent("");
+            Assert.Equal("e", List.Query("Selection"));
+            List.MoveUpEvent("");
+            List.MoveUpEvent("");
+            List.MoveUpEvent("");
+            Assert.Equal("b", List.Query("Selection"));
         }
 
         [Fact]

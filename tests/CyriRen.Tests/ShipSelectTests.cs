@@ -129,7 +129,8 @@ namespace CyriRen.Tests
         [Fact]
         public void DeleteYesRemovesTheShipAndExitWritesShipsData()
         {
-            Write("Ships.data", TwoShips);
+            // The last ship has no parts, as a ship saved with an empty plan.
+            Write("Ships.data", TwoShips + "Ship Empty\r\n");
             bool Asked = false, Ran = false;
             string After = null;
             new GameRun.Script()
@@ -146,7 +147,7 @@ namespace CyriRen.Tests
             Assert.True(Asked);
             Assert.Equal("Beta Two", After);
             Assert.False(Ran);
-            Assert.Equal("Ship Beta Two\r\nTriCore 0 0 0 0 0 \r\n\r\n", File.ReadAllText("Ships.data").Replace("\r\n", "\n").Replace("\n", "\r\n"));
+            Assert.Equal("Ship Beta Two\r\nTriCore 0 0 0 0 0 \r\n\r\nShip Empty\r\n\r\n", File.ReadAllText("Ships.data").Replace("\r\n", "\n").Replace("\n", "\r\n"));
             string[] Log = File.ReadAllLines(LogName);
             Assert.StartsWith("Program ending.", Log[Log.Length - 1]);
         }
