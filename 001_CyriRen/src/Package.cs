@@ -257,7 +257,7 @@ namespace CyriRen
                     }
                     // The resource is copied byte by byte into memory so the package file can be
                     // closed before returning.
-                    FileStream Find = new FileStream(CachedFile, FileMode.Open);
+                    FileStream Find = new FileStream(CachedFile, FileMode.Open, FileAccess.Read);
                     MemoryStream Buffer = new MemoryStream();
                     Find.Seek(P.Position, SeekOrigin.Begin);
                     for (int i = 0; i < P.Length; i++)
@@ -305,7 +305,7 @@ namespace CyriRen
                 LogFile.Write("File does not exist.");
                 return (ushort)0;
             }
-            FileStream Target = new FileStream(CachedFile, FileMode.Open);
+            FileStream Target = new FileStream(CachedFile, FileMode.Open, FileAccess.Read);
             BinaryReader AgasReader = new BinaryReader(Target);
             char[] PackageHeader = new char[] { 'P', 'i', 'T', 'r', 'i', '0', '1' };
             char[] SourceHeader = AgasReader.ReadChars(7);
@@ -376,7 +376,7 @@ namespace CyriRen
                 Console.WriteLine("[Package] Getting Resource list: Specified file does not exist.");
                 return new string[0];
             }
-            FileStream Target = new FileStream(PackageName, FileMode.Open);
+            FileStream Target = new FileStream(PackageName, FileMode.Open, FileAccess.Read);
             BinaryReader AgasReader = new BinaryReader(Target);
             char[] PackageHeader = new char[] { 'P', 'i', 'T', 'r', 'i', '0', '1' };
             char[] SourceHeader = AgasReader.ReadChars(7);
@@ -691,7 +691,7 @@ namespace CyriRen
                 Console.WriteLine("File does not exist.");
                 return new PackageTableEntry[0];
             }
-            FileStream Target = new FileStream(TargetFile, FileMode.Open);
+            FileStream Target = new FileStream(TargetFile, FileMode.Open, FileAccess.Read);
             BinaryReader AgasReader = new BinaryReader(Target);
             char[] PackageHeader = new char[] { 'P', 'i', 'T', 'r', 'i', '0', '1' };
             char[] SourceHeader = AgasReader.ReadChars(7);
