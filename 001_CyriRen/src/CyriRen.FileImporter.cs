@@ -431,8 +431,9 @@ namespace CyriRen
             // The table covers codes 0 to LargestIndex; characters never defined map to the
             // unknown glyph of character 0. A duplicate character keeps the later glyph.
             ushort[] Indexes = new ushort[LargestIndex + 1];
+            ushort Unknown = (ushort)GlyphChars.LastIndexOf(0);
             for (int i = 0; i < Indexes.Length; i++)
-                Indexes[i] = (ushort)GlyphChars.LastIndexOf(0);
+                Indexes[i] = Unknown;
             for (ushort i = 0; i < GlyphChars.Count; i++)
                 Indexes[GlyphChars[i]] = i;
             MemoryStream MemData = new MemoryStream();
