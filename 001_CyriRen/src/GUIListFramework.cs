@@ -47,6 +47,20 @@ namespace CyriRen
 		}
 
 		/// <summary>
+		/// The row that a keyboard step of Delta entries lands on. When that row is not shown, the
+		/// list scrolls by Delta instead and the selected row stays.
+		/// </summary>
+		protected int StepRow(int Delta)
+		{
+			if (RelativeIndex + Delta < 0 || RelativeIndex + Delta >= VisibleEntries)
+			{
+				Scroll(Delta);
+				return RelativeIndex;
+			}
+			return RelativeIndex + Delta;
+		}
+
+		/// <summary>
 		/// After a list change, TopIndex and the selection may lie past the end; they are brought
 		/// back to the last page and the last entry.
 		/// </summary>

@@ -243,12 +243,7 @@ namespace CyriRen
 			// Moving up steps back one row in the same column. The check for more than 1 keeps the
 			// index from going below 0. Select takes a slot, so from the top row the list scrolls
 			// up one row instead.
-			if (SelectionIndex>1)
-				{
-				if (RelativeIndex<2) Scroll(-2);
-				else RelativeIndex-=2;
-				Select(RelativeIndex);
-				}
+			if (SelectionIndex>1) Select(StepRow(-2));
 			return true;
 			}
 
@@ -257,11 +252,7 @@ namespace CyriRen
 			// Moving down steps one row only if an entry exists two places further on; from the
 			// bottom row the list scrolls down one row instead.
 			if (SelectionIndex < Entries.Count - 2)
-				{
-				if (RelativeIndex>=VisibleEntries-2) Scroll(2);
-				else RelativeIndex+=2;
-				Select(RelativeIndex);
-				}
+				Select(StepRow(2));
 			return true;
 			}
 

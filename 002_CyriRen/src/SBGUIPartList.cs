@@ -198,13 +198,7 @@ namespace CyriRen
             // Up and down move by one row, two entries; in the top row or on the last row nothing
             // changes. Select takes a slot, so from the top shown row the list scrolls instead.
             if (SelectionIndex > 1)
-            {
-                if (RelativeIndex < 2)
-                    Scroll(-2);
-                else
-                    RelativeIndex -= 2;
-                Select(RelativeIndex);
-            }
+                Select(StepRow(-2));
 
             return true;
         }
@@ -213,13 +207,7 @@ namespace CyriRen
             // With 5 entries, index 2 can move to 4 but index 3 cannot, because 3 < 5 - 2 is
             // false.
             if (SelectionIndex < Entries.Count - 2)
-            {
-                if (RelativeIndex >= VisibleEntries - 2)
-                    Scroll(2);
-                else
-                    RelativeIndex += 2;
-                Select(RelativeIndex);
-            }
+                Select(StepRow(2));
 
             return true;
         }

@@ -108,11 +108,7 @@ namespace CyriRen
       // row the list scrolls up one instead.
       if (SelectionIndex > 0)
       {
-        if (RelativeIndex == 0)
-          Scroll(-1);
-        else
-          RelativeIndex--;
-        Select(RelativeIndex);
+        Select(StepRow(-1));
       }
       return true;
     }
@@ -121,11 +117,7 @@ namespace CyriRen
     {
       if (SelectionIndex < Entries.Count - 1)
       {
-        if (RelativeIndex == VisibleEntries - 1)
-          Scroll(1);
-        else
-          RelativeIndex++;
-        Select(RelativeIndex);
+        Select(StepRow(1));
       }
       return true;
     }
