@@ -48,9 +48,9 @@ namespace CyriRen
             }
         }
 
-        public double Radian
+        public double HalfTurns
         {
-            // This is the value in multiples of PI, not radians. PI reads as 1.
+            // PI reads as 1.
             get { return this.A / Math.PI; }
             set { this.A = value * Math.PI; }
         }

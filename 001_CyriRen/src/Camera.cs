@@ -64,9 +64,9 @@ namespace CyriRen
         }
 
         /// <summary>
-        /// Despite its name, this picks the "LookForward" mode, which aims ahead of the entity.
+        /// Picks the "LookForward" mode, which aims ahead of the entity.
         /// </summary>
-        public void SetLock(Entity A)
+        public void SetLookForward(Entity A)
         {
             Target = A;
             Mode = "LookForward";
@@ -123,19 +123,19 @@ namespace CyriRen
         {
             base.Update(DT);
 
-            double max;
+            double Step;
 
             switch (Mode)
             {
                 case "Follow":
                     TargetL = Target.Location;
                     if (FollowAngle) TargetA = Target.Rotation;
-                    // The factor e^-DT - 1 is negative, so max is negative and the subtraction
+                    // The factor e^-DT - 1 is negative, so Step is negative and the subtraction
                     // below moves the camera toward the target. With speed 1 and DT 0.1, it covers
                     // about 9.5% of the distance.
-                    max = CamSpeed * (Math.Pow(Math.E, -DT) - 1.0) * Vector.Distance(TargetL, Location);
+                    Step = CamSpeed * (Math.Pow(Math.E, -DT) - 1.0) * Vector.Distance(TargetL, Location);
 
-                    Location -= (TargetL - Location).Normalized * max;
+                    Location -= (TargetL - Location).Normalized * Step;
                     // BestAngle turns rotation the short way around; multiplying by DT gives an
                     // ease rather than a snap.
                     Rotation += DT * BestAngle(Rotation, TargetA);
@@ -155,20 +155,20 @@ namespace CyriRen
 
                     // Aims 1.5 seconds of velocity ahead of the entity.
                     TargetL = Target.Location + (Target.Velocity * 1.5);
-                    max = CamSpeed * (Math.Pow(Math.E, -DT) - 1.0) * Vector.Distance(TargetL, Location);
+                    Step = CamSpeed * (Math.Pow(Math.E, -DT) - 1.0) * Vector.Distance(TargetL, Location);
 
-                    Location -= (TargetL - Location).Normalized * max;
+                    Location -= (TargetL - Location).Normalized * Step;
                     Zoom += DT * (TargetZ - Zoom);
 
                     break;
 
                 case "Fixed":
-                    max = CamSpeed * DT;
+                    Step = CamSpeed * DT;
                     // Clamped so a fast speed cannot step past the target.
-                    if (max >= Vector.Distance(TargetL, Location))
-                        max = Vector.Distance(TargetL, Location);
+                    if (Step >= Vector.Distance(TargetL, Location))
+                        Step = Vector.Distance(TargetL, Location);
 
-                    Location += (TargetL - Location).Normalized * max;
+                    Location += (TargetL - Location).Normalized * Step;
                     Rotation += DT * BestAngle(Rotation, TargetA);
                     Zoom += DT * (TargetZ - Zoom);
                     break;

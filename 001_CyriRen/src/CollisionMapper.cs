@@ -54,7 +54,7 @@ namespace CyriRen
         {
             // Each of the 32 segments sits at a unit-circle point scaled by the radius, rotated by
             // the matching entry of CircleAngle32, and sized CircleEdge32 times the radius long.
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < Circle32.Length; i++)
             {
                 Cache.AddForegroundSprite(
                     ref Green,
@@ -108,11 +108,11 @@ namespace CyriRen
                     Cache.AddForegroundSprite(
                         ref Red,
                         new Vector((A1.X + A2.X) / 2, (A1.Y + A2.Y) / 2),
-                        (Angle)(A1 - A2) + (Angle)(Math.PI / 2),
+                        (Angle)(A1 - A2) + Angle.Right,
                         new Size((A1 - A2).Magnitude, 0.1));
                 }
 
-                for (int i = 0; i < 32; i++)
+                for (int i = 0; i < Circle32.Length; i++)
                 {
                     Cache.AddForegroundSprite(
                         ref Yellow,
@@ -123,7 +123,7 @@ namespace CyriRen
             }
             else
             {
-                for (int i = 0; i < 32; i++)
+                for (int i = 0; i < Circle32.Length; i++)
                 {
                     Cache.AddForegroundSprite(
                         ref Orange,

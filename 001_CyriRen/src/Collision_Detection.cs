@@ -262,14 +262,14 @@ namespace CyriRen
 
         private void CircleVsShape(Entity A, Entity B)
         {
-            Vector End;
-            Vector Start = A.Location;
+            Vector Candidate;
+            Vector Center = A.Location;
             double Radius = A.Radius;
             Vector[] Shape = B.Shape;
 
             int i, j;
             Vector EA = Vector.Invalid, EB = Vector.Invalid;
-            Vector Line, Normal, Tangent;
+            Vector Line, Tangent, Normal;
             double dA, dB, delta, Omega;
             for (i = 0; i < Shape.Length; i++)
             {
@@ -279,10 +279,10 @@ namespace CyriRen
                     j = i + 1;
 
                 Line = Shape[j] - Shape[i];
-                Normal = Line.Unit;
-                Tangent = Normal.Perp;
-                dA = Vector.DotProduct(Start, Tangent);
-                dB = Vector.DotProduct(Shape[j], Tangent);
+                Tangent = Line.Unit;
+                Normal = Tangent.Perp;
+                dA = Vector.DotProduct(Center, Normal);
+                dB = Vector.DotProduct(Shape[j], Normal);
 
                 // Only edges whose line the circle can reach are considered. delta is the circle
                 // centre's distance to the edge line, along the edge normal.
@@ -294,21 +294,21 @@ namespace CyriRen
                     // For Radius 5 and delta 3, Omega is 4.
                     Omega = Math.Sqrt(Radius * Radius - delta * delta);
 
-                    End = Start + Tangent * delta + Normal * Omega;
+                    Candidate = Center + Normal * delta + Tangent * Omega;
                     // Candidates are accepted only inside the shape, skipping edge i itself, so
                     // only points on edge i's line within the other edges count.
-                    if (PointInsideShape(End, Shape, i))
+                    if (PointInsideShape(Candidate, Shape, i))
                     {
-                        if (!EA.Valid) EA = End;
-                        else if (!EB.Valid) EB = End;
+                        if (!EA.Valid) EA = Candidate;
+                        else if (!EB.Valid) EB = Candidate;
                         else LogFile.Write("[Collision Detection] ShapesCollide found more than two intersections.");
                     }
 
-                    End = Start + Tangent * delta - Normal * Omega;
-                    if (PointInsideShape(End, Shape, i))
+                    Candidate = Center + Normal * delta - Tangent * Omega;
+                    if (PointInsideShape(Candidate, Shape, i))
                     {
-                        if (!EA.Valid) EA = End;
-                        else if (!EB.Valid) EB = End;
+                        if (!EA.Valid) EA = Candidate;
+                        else if (!EB.Valid) EB = Candidate;
                         else LogFile.Write("[Collision Detection] ShapesCollide found more than two intersections.");
                     }
                 }
@@ -317,24 +317,24 @@ namespace CyriRen
             if (EA.Valid && EB.Valid)
             {
                 Vector Location = new Vector((EA.X + EB.X) / 2, (EA.Y + EB.Y) / 2);
-                Normal = (EB - EA).Unit;// Reusement
-                Tangent = Normal.Perp;// Reusement
+                Tangent = (EB - EA).Unit;
+                Normal = Tangent.Perp;
                 // The normal is flipped to point from the chord midpoint back toward the circle
                 // centre. Depth then measures how far the circle passes the chord.
-                if (Vector.DotProduct(Location - Start, Tangent) > 0)
-                    Tangent *= -1;// Reusement
+                if (Vector.DotProduct(Location - Center, Normal) > 0)
+                    Normal *= -1;
 
                 // Depth is the circle's reach past the chord along that axis. With the chord 3
                 // from the centre and Radius 5, depth is 2.
-                double Depth = Vector.DotProduct(Location, Tangent) - Vector.DotProduct(Start, Tangent) + Radius;
+                double Depth = Vector.DotProduct(Location, Normal) - Vector.DotProduct(Center, Normal) + Radius;
 
                 RawCollisions.Add(new CollisionData
                 {
                     A = A,
                     B = B,
                     Location = Location, // Point of penetration
-                    Normal = Tangent, // Unit Axis
-                    Tangent = Normal, // Perpendicular Axis
+                    Normal = Normal, // Unit Axis
+                    Tangent = Tangent, // Perpendicular Axis
                     Depth = Depth + 0.001,
                     Error = false
                 });
@@ -415,7 +415,7 @@ namespace CyriRen
                 if (Vector.DotProduct(CollisionPoint - ACenter, Normal) > 0)
                     Normal *= -1;
 
-                double CircleE = Vector.DotProduct(CollisionPoint, Normal);
+                double IntersectionPlane = Vector.DotProduct(CollisionPoint, Normal);
                 double BestDepth = 0;
                 int i2;
                 double PointDepth;
@@ -426,7 +426,7 @@ namespace CyriRen
                 {
                     if (PointInsideShape(ShapeA[i2], ShapeB, -1))
                     {
-                        PointDepth = CircleE - Vector.DotProduct(ShapeA[i2], Normal);
+                        PointDepth = IntersectionPlane - Vector.DotProduct(ShapeA[i2], Normal);
                         if (PointDepth > BestDepth)
                             BestDepth = PointDepth;
                     }
@@ -437,7 +437,7 @@ namespace CyriRen
                 {
                     if (PointInsideShape(ShapeB[i3], ShapeA, -1))
                     {
-                        PointDepth3 = Vector.DotProduct(ShapeB[i3], Normal) - CircleE;
+                        PointDepth3 = Vector.DotProduct(ShapeB[i3], Normal) - IntersectionPlane;
                         if (PointDepth3 > BestDepth)
                             BestDepth = PointDepth3;
                     }
@@ -541,10 +541,10 @@ namespace CyriRen
                     // The four angles are the directions from the shared vertex to its neighbours
                     // in each polygon. If the edge directions match, or one polygon's edge falls
                     // between the other's edges, the polygons overlap at that vertex.
-                    double AAB = (double)(Angle)(A1 - ShapeA[Shared]);
-                    double AAC = (double)(Angle)(A3 - ShapeA[Shared]);
-                    double ABB = (double)(Angle)(B2 - ShapeB[i]);
-                    double ABC = (double)(Angle)(B3 - ShapeB[i]);
+                    double AAB = (Angle)(A1 - ShapeA[Shared]);
+                    double AAC = (Angle)(A3 - ShapeA[Shared]);
+                    double ABB = (Angle)(B2 - ShapeB[i]);
+                    double ABC = (Angle)(B3 - ShapeB[i]);
 
                     if ((AAB == ABB && AAC == ABC) || (Angle.AngleIsBetween((Angle)ABB, (Angle)AAB, (Angle)AAC)) || Angle.AngleIsBetween((Angle)ABC, (Angle)AAB, (Angle)AAC) || Angle.AngleIsBetween((Angle)AAB, (Angle)ABB, (Angle)ABC) || Angle.AngleIsBetween((Angle)AAC, (Angle)ABB, (Angle)ABC))
                         return true;// Two Points of A reside on either side of a line of B, or two points of B reside on either side of a line of A
@@ -741,7 +741,7 @@ namespace CyriRen
                     else
                         E = AShape[i + 1];
 
-                    Cache.AddForegroundSprite(ref First, new Vector((S.X + E.X) / 2, (S.Y + E.Y) / 2), (Angle)(S - E) + (Angle)1.57079632679489661923132169163975144d, new Size((S - E).Magnitude, 0.05));
+                    Cache.AddForegroundSprite(ref First, new Vector((S.X + E.X) / 2, (S.Y + E.Y) / 2), (Angle)(S - E) + Angle.Right, new Size((S - E).Magnitude, 0.05));
                 }
             }
             // Circle outlines are drawn even for shaped entities, whose location and radius then
@@ -759,7 +759,7 @@ namespace CyriRen
                     else
                         E = BShape[i + 1];
 
-                    Cache.AddForegroundSprite(ref Second, new Vector((S.X + E.X) / 2, (S.Y + E.Y) / 2), (Angle)(S - E) + (Angle)(Math.PI / 2), new Size((S - E).Magnitude, 0.02));
+                    Cache.AddForegroundSprite(ref Second, new Vector((S.X + E.X) / 2, (S.Y + E.Y) / 2), (Angle)(S - E) + Angle.Right, new Size((S - E).Magnitude, 0.02));
                 }
             }
             for (i = 0; i < Circle32.Length; i++)

@@ -63,7 +63,7 @@ namespace CyriRen
                 A.Parent.Detach(A);
             A.Parent = this;
             A.Location = AttLoc;
-            A.Rotation = (Angle)AttAng;
+            A.Rotation = AttAng;
             for (int i = 0; i < DesignEntities.Count; i++)
                 if (A.DrawOrder < DesignEntities[i].DrawOrder)
                 {

@@ -25,7 +25,7 @@ namespace CyriRen
             if (!File.Exists(FileName))
             {
                 LogFile.Write("[File Importer] File " + FileName + " does not exist");
-                return new Resource(65535, null);
+                return new Resource(ResourceTypes.BAD, null);
             }
             // The type code comes from Resource.FileType; only codes 2, 3 and 768 are parsed from
             // text, every other code (including unknown ones, mapped to 0) is copied byte for
@@ -116,13 +116,13 @@ namespace CyriRen
             if (Width * Height == 0)
             {
                 LogFile.Write("[File Importer] Grid Texture import failed: size values not set");
-                return new Resource(65535, null);                
+                return new Resource(ResourceTypes.BAD, null);                
             }
             // The image name is resolved relative to the description file's folder.
             if ((Image == null) || (!File.Exists(Path.Combine(Path.GetDirectoryName(FileName), Image))))
             {
                 LogFile.Write("[File Importer] Grid Texture import failed: could not find linked image file.");
-                return new Resource(65535, null);
+                return new Resource(ResourceTypes.BAD, null);
             }
             MemoryStream MemData = new MemoryStream();
             BinaryWriter MemWriter = new BinaryWriter(MemData);
@@ -323,7 +323,7 @@ namespace CyriRen
             double StandardDrop = 0;
             double StandardWidth = 1;
             string Package = "";
-            string Code = "";
+            string Image = "";
             int LargestIndex = 0;
             bool DefinedUnknown = false;
             foreach (Property p in Properties)
@@ -346,10 +346,10 @@ namespace CyriRen
                     case "image":
                         if (PValue.Length == 1)
                         {
-                            Code = PValue[0] + ".";
+                            Image = PValue[0] + ".";
                             break;
                         }
-                        Code = "";
+                        Image = "";
                         break;
                     case "unknown":
                         // The unknown glyph is stored under character code 0, and GetGlyph falls
@@ -357,19 +357,19 @@ namespace CyriRen
                         GlyphChars.Add(0);
                         if (PValue.Length == 3)
                         {
-                            Glyphs.Add(Package + Code + PValue[0]);
+                            Glyphs.Add(Package + Image + PValue[0]);
                             Widths.Add(double.Parse(PValue[1]));
                             Drops.Add(double.Parse(PValue[2]));
                         }
                         else if (PValue.Length == 2)
                         {
-                            Glyphs.Add(Package + Code + PValue[0]);
+                            Glyphs.Add(Package + Image + PValue[0]);
                             Widths.Add(double.Parse(PValue[1]));
                             Drops.Add(StandardDrop);
                         }
                         else if (PValue.Length == 1)
                         {
-                            Glyphs.Add(Package + Code + PValue[0]);
+                            Glyphs.Add(Package + Image + PValue[0]);
                             Widths.Add(StandardWidth);
                             Drops.Add(StandardDrop);
                         }
@@ -394,19 +394,19 @@ namespace CyriRen
                                 GlyphChars.Add(p.Name[0]);
                                 if (PValue.Length == 3)
                                 {
-                                    Glyphs.Add(Package + Code + PValue[0]);
+                                    Glyphs.Add(Package + Image + PValue[0]);
                                     Widths.Add(double.Parse(PValue[1]));
                                     Drops.Add(double.Parse(PValue[2]));
                                 }
                                 else if (PValue.Length == 2)
                                 {
-                                    Glyphs.Add(Package + Code + PValue[0]);
+                                    Glyphs.Add(Package + Image + PValue[0]);
                                     Widths.Add(double.Parse(PValue[1]));
                                     Drops.Add(StandardDrop);
                                 }
                                 else if (PValue.Length == 1)
                                 {
-                                    Glyphs.Add(Package + Code + PValue[0]);
+                                    Glyphs.Add(Package + Image + PValue[0]);
                                     Widths.Add(StandardWidth);
                                     Drops.Add(StandardDrop);
                                 }

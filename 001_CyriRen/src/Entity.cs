@@ -196,11 +196,11 @@ namespace CyriRen
         protected static Vector[] CollisionMapPolygon(int Sides)
         {
             Vector[] d = new Vector[Sides];
-            // Despite its name this is the step between points, 2PI/Sides. For example, 4 sides
+            // The step between points, 2PI/Sides. For example, 4 sides
             // gives steps of PI/2 on a circle of radius 0.5. Sides of 0 leads to division by zero.
-            Angle interior = 2 * Math.PI / Sides;
+            Angle Step = 2 * Math.PI / Sides;
             for (int i = 0; i < Sides; i++)
-                d[i] = new Vector(0.5, 0) + (interior * i);
+                d[i] = new Vector(0.5, 0) + (Step * i);
             return d;
         }
 

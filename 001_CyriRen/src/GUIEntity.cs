@@ -13,7 +13,7 @@ namespace CyriRen
 		
 		public bool				Visible = true;
 		public bool				Interactive;
-		public bool				CaputureInput;
+		public bool				CaptureInput;
 		
 		public Texture			Texture;
 		
@@ -381,7 +381,7 @@ namespace CyriRen
 		
 		
 		/// <summary>
-		/// If no handler on this element takes the event, it bubbles to the parent. CaputureInput
+		/// If no handler on this element takes the event, it bubbles to the parent. CaptureInput
 		/// stops it here, and the method then returns false.
 		/// </summary>
 		public virtual bool InputEvent(InputTypes InputType, string Target)
@@ -485,7 +485,7 @@ namespace CyriRen
 				default: break;
 			}
 			
-			if (Parent != null && CaputureInput == false)
+			if (Parent != null && CaptureInput == false)
 				return Parent.InputEvent(InputType, Target);
 			
 			return false;
@@ -527,28 +527,28 @@ namespace CyriRen
 		public virtual bool LoseFocusEvent(string Target) { return false; }
 		
 		/// <summary>
-		/// Text input has no handler here. It is only passed up, unless CaputureInput is set.
+		/// Text input has no handler here. It is only passed up, unless CaptureInput is set.
 		/// </summary>
 		public virtual void TextCharacter(char Character)
 		{
-			if (Parent != null && CaputureInput == false)
+			if (Parent != null && CaptureInput == false)
 				Parent.TextCharacter(Character);
 		}
 		public virtual void TextBackspace()
 		{
-			if (Parent != null && CaputureInput == false)
+			if (Parent != null && CaptureInput == false)
 				Parent.TextBackspace();
 		}
 		
 		public virtual void TextTab()
 		{
-			if (Parent != null && CaputureInput == false)
+			if (Parent != null && CaptureInput == false)
 				Parent.TextTab();
 		}
 		
 		public virtual void TextEnter()
 		{
-			if (Parent != null && CaputureInput == false)
+			if (Parent != null && CaptureInput == false)
 				Parent.TextEnter();
 		}
 

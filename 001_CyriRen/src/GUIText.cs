@@ -160,9 +160,9 @@ namespace CyriRen
             }
         }
 
-        public override object Query(string Property)
+        public override object Query(string Subject)
         {
-            switch (Property)
+            switch (Subject)
             {
                 case "Text":
                     return Text;
@@ -178,7 +178,7 @@ namespace CyriRen
                 case "Text Alignment":
                     return TextAlignment;
                 default:
-                    return base.Query(Property);
+                    return base.Query(Subject);
             }
         }
 

@@ -497,13 +497,13 @@ namespace CyriRen
 		{
 			if(Amount > 100)
 			{
-				In[(int)0x04].RawState = true;
-				In[(int)0x04].State = KeyState.IN_NONE;
+				In[0x04].RawState = true;
+				In[0x04].State = KeyState.IN_NONE;
 			}
 			else if(Amount < -100)
 			{
-				In[(int)0x05].RawState = true;
-				In[(int)0x05].State = KeyState.IN_NONE;
+				In[0x05].RawState = true;
+				In[0x05].State = KeyState.IN_NONE;
 			}
 		}
 
@@ -585,20 +585,20 @@ namespace CyriRen
 			// frame.
 			for(ushort i = 0; i < 256; i++)
 			{
-				In[i].State = Input_NewState(i, In[i].RawState);
+				In[i].State = NextState(i, In[i].RawState);
 			}
 
 			for(ushort i = 0; i < 256; i++)
 			{
 				if(In[i].State != KeyState.IN_NONE)
 				{
-					KeyEvent Alpha = new KeyEvent();
-					Alpha.Name = "";
-					Alpha.State = In[i].State;
-					Alpha.Mod = ModState;
-					Alpha.Key = (String)In[i].Name;
+					KeyEvent Event = new KeyEvent();
+					Event.Name = "";
+					Event.State = In[i].State;
+					Event.Mod = ModState;
+					Event.Key = In[i].Name;
 
-					Temp.Add(Alpha);
+					Temp.Add(Event);
 				}
 			}
 
@@ -624,38 +624,38 @@ namespace CyriRen
 
 			if(Universe.GUI.Focus != null && TextKey != 0)
 			{
-				if(In[(int)TextKey].Character != 0)
+				if(In[TextKey].Character != 0)
 				{
-					if(In[(int)TextKey].Character == 8)
+					if(In[TextKey].Character == 8)
 					{
 						Universe.GUI.Focus.TextBackspace();
 					}
-					else if(In[(int)TextKey].Character == 9)
+					else if(In[TextKey].Character == 9)
 					{
 						Universe.GUI.Focus.TextTab();
 					}
-					else if(In[(int)TextKey].Character == 10)
+					else if(In[TextKey].Character == 10)
 					{
 						Universe.GUI.Focus.TextEnter();
 					}
-					else if(char.IsLetter(In[(int)TextKey].Character) && TextCaps)
+					else if(char.IsLetter(In[TextKey].Character) && TextCaps)
 					{
 						if(TextShift)
 						{
-							Universe.GUI.Focus.TextCharacter(In[(int)TextKey].Character);
+							Universe.GUI.Focus.TextCharacter(In[TextKey].Character);
 						}
 						else
 						{
-							Universe.GUI.Focus.TextCharacter(In[(int)TextKey].ShiftCharacter);
+							Universe.GUI.Focus.TextCharacter(In[TextKey].ShiftCharacter);
 						}
 					}
 					else if(TextShift)
 					{
-						Universe.GUI.Focus.TextCharacter(In[(int)TextKey].ShiftCharacter);
+						Universe.GUI.Focus.TextCharacter(In[TextKey].ShiftCharacter);
 					}
 					else
 					{
-						Universe.GUI.Focus.TextCharacter(In[(int)TextKey].Character);
+						Universe.GUI.Focus.TextCharacter(In[TextKey].Character);
 					}
 				}
 			}
@@ -781,8 +781,8 @@ namespace CyriRen
 				LastCursorTarget = CurrentCursorTarget;
 				// Scroll flags are pulses, cleared after they were read so the next Update turns
 				// them into IN_UP.
-				In[(int)0x04].RawState = false;
-				In[(int)0x05].RawState = false;
+				In[0x04].RawState = false;
+				In[0x05].RawState = false;
 			}
 		}
 
@@ -791,7 +791,7 @@ namespace CyriRen
 		/// on the first frame released, then NONE. A press and release within one frame is never
 		/// seen.
 		/// </summary>
-		private KeyState Input_NewState(int i, bool Down)
+		private KeyState NextState(int i, bool Down)
 		{
 			KeyState Old = In[i].State;
 	

@@ -48,14 +48,12 @@ namespace CyriRen {
 				return new Resource() { Data = null, Type = ResourceKind.Unknown };
 			}
 			
-			BinaryWriter bw;
 			MemoryStream ms = new MemoryStream();
 			BinaryWriter msw = new BinaryWriter(ms);
-			bw = msw;
-			bw.Write(new char[] { 'π', '3' });
-			msw.Write((ushort)ResourceKind.Mesh);
+			msw.Write(new char[] { 'π', '3' });
+			msw.Write(ResourceKind.Mesh);
 			msw.Write((byte)1);
-			msw.Write((int)(Shape.Length));
+			msw.Write(Shape.Length);
 			msw.Write((float)Shape[0].X);
 			msw.Write((float)Shape[0].Y);
 			msw.Write(0.5f);

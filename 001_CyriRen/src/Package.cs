@@ -303,7 +303,7 @@ namespace CyriRen
             if (!File.Exists(CachedFile))
             {
                 LogFile.Write("File does not exist.");
-                return (ushort)0;
+                return 0;
             }
             FileStream Target = new FileStream(CachedFile, FileMode.Open, FileAccess.Read);
             BinaryReader AgasReader = new BinaryReader(Target);
@@ -319,7 +319,7 @@ namespace CyriRen
             {
                 AgasReader.Close();
                 LogFile.Write("File is not a Package.");
-                return (ushort)0;
+                return 0;
             }
 
             int Count = AgasReader.ReadInt32();
@@ -342,7 +342,7 @@ namespace CyriRen
 
             LogFile.Write("Did not find Resource in Package");
             AgasReader.Close();
-            return (ushort)0;
+            return 0;
         }
         #endregion Get resource
 

@@ -36,7 +36,7 @@ namespace CyriRen
 
             char[] iden = RReader.ReadChars(2);
             // Header check: two identifier characters followed by a type word that must be 3.
-            if (iden[0] != 0x3c0 || iden[1] != 0x33 || RReader.ReadUInt16() != (ushort)3)
+            if (iden[0] != 0x3c0 || iden[1] != 0x33 || RReader.ReadUInt16() != 3)
             {
                 LogFile.Write("[Sprite Animation] Loading Animation Set: Bad resource format in " + ResourceName);
                 R.Close();
@@ -56,8 +56,8 @@ namespace CyriRen
 
             ushort CountSequences = RReader.ReadUInt16();
             ushort CountFrames = RReader.ReadUInt16();
-            // Eight reserved bytes are skipped so the reader reaches the sequence table.
-            long padding = RReader.ReadInt64();
+            // The eight-byte frame-table offset is skipped so the reader reaches the sequence table.
+            RReader.ReadInt64();
 
             // The three arrays must all grow together or later indices will mismatch, so none is
             // replaced before both tables are read.
@@ -66,7 +66,7 @@ namespace CyriRen
                 NewSets[i] = Sets[i];
             NewSets[Sets.Length] = ResourceName;
 
-            AnimationSequence[] Seqs = new AnimationSequence[(int)CountSequences];
+            AnimationSequence[] Seqs = new AnimationSequence[CountSequences];
             for (int i = 0; i < CountSequences; i++)
             {
                 Seqs[i].Name = RReader.ReadString();
@@ -82,7 +82,7 @@ namespace CyriRen
                 NSeqs[i] = Sequences[i];
             NSeqs[Sequences.Length] = Seqs;
 
-            AnimationFrame[] Fms = new AnimationFrame[(int)CountFrames];
+            AnimationFrame[] Fms = new AnimationFrame[CountFrames];
             for (int i = 0; i < CountFrames; i++)
             {
                 Fms[i].Image = RReader.ReadString();
@@ -152,7 +152,7 @@ namespace CyriRen
             BinaryReader RReader = new BinaryReader(R.Data);
 
             char[] iden = RReader.ReadChars(2);
-            if (iden[0] != 0x3c0 || iden[1] != 0x33 || RReader.ReadUInt16() != (ushort)3)
+            if (iden[0] != 0x3c0 || iden[1] != 0x33 || RReader.ReadUInt16() != 3)
             {
                 LogFile.Write("[Sprite Animation] Getting Animation Set Counts: Bad resource format in " + SetName);
                 R.Close();

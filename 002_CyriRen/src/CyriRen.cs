@@ -166,10 +166,10 @@ namespace CyriRen
                 }
             }
 
-            // The fixed start is set before the lock, so the first frame is already centred on the
+            // The fixed start is set before LookForward, so the first frame is already centred on the
             // ship.
             Cam.SetFixed(ToRide.Location, 0, 80, true);
-            Cam.SetLock(ToRide);
+            Cam.SetLookForward(ToRide);
 
             GUI.SendCommand("Cursor", "Hide");
             // Remembered so that "Toggle Pause" hides the cursor again on unpause.
