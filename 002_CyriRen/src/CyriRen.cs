@@ -23,7 +23,7 @@ namespace CyriRen
 
         GUIGroup PauseMenu;
 
-        CyriRenPC CMD;
+        CyriRenPC PC;
 
         [STAThreadAttribute]
         static void Main(string[] args)
@@ -41,7 +41,7 @@ namespace CyriRen
             // after.
             ShipFile.Init();
 
-            CMD = new CyriRenPC(this);
+            PC = new CyriRenPC(this);
 
             Font.LoadDefault("CyriRenFont.Purple");
 
@@ -63,7 +63,7 @@ namespace CyriRen
             if (SS != null) { SS.Destroy(); SS = null; }
             if (SB != null) { SB.Destroy(); SB = null; }
 
-            if(CMD != null) { CMD.GameEnd(); }
+            if(PC != null) { PC.GameEnd(); }
 
             // World.Paused is not reset here. The "Main Menu" command clears it itself before
             // switching.
@@ -176,7 +176,7 @@ namespace CyriRen
             HideCursor = true;
 
             // HUD is always null after EndPlayMode, so GameStart receives null here.
-            if (CMD != null) { CMD.GameStart(Cam, HUD, ToRide); }
+            if (PC != null) { PC.GameStart(Cam, HUD, ToRide); }
         }
 
         public override void Destroy()
@@ -311,8 +311,8 @@ namespace CyriRen
 
         public override void InputEvent(string Event)
         {
-            // CMD sees each input before the base class handles it.
-            CMD.InputEvent(Event);
+            // PC sees each input before the base class handles it.
+            PC.InputEvent(Event);
             base.InputEvent(Event);
         }
 
@@ -482,29 +482,29 @@ namespace CyriRen
 
             if(Eng.DriveDir == 1)
             {
-                SendCommand("DriveSelect", "Location", (object)Query("DriveForward", "Local Location"));
+                SendCommand("DriveSelect", "Location", Query("DriveForward", "Local Location"));
             }
             else if (Eng.DriveDir == -1)
             {
-                SendCommand("DriveSelect", "Location", (object)Query("DriveReverse", "Local Location"));
+                SendCommand("DriveSelect", "Location", Query("DriveReverse", "Local Location"));
             }
             else
             {
                 // Any value other than 1 or -1 shows as neutral.
-                SendCommand("DriveSelect", "Location", (object)Query("DriveNeutral", "Local Location"));
+                SendCommand("DriveSelect", "Location", Query("DriveNeutral", "Local Location"));
             }
 
             if (Eng.DriveTurn == 1)
             {
-                SendCommand("TurnSelect", "Location", (object)Query("TurnLeft", "Local Location"));
+                SendCommand("TurnSelect", "Location", Query("TurnLeft", "Local Location"));
             }
             else if (Eng.DriveTurn == -1)
             {
-                SendCommand("TurnSelect", "Location", (object)Query("TurnRight", "Local Location"));
+                SendCommand("TurnSelect", "Location", Query("TurnRight", "Local Location"));
             }
             else
             {
-                SendCommand("TurnSelect", "Location", (object)Query("TurnNeutral", "Local Location"));
+                SendCommand("TurnSelect", "Location", Query("TurnNeutral", "Local Location"));
             }
         }
     }
@@ -546,10 +546,10 @@ namespace CyriRen
             base.Update(DT);
 
             // Values outside 0..3 leave the marker where it last was.
-            if(Part.UseButton == 0) { SendCommand("SlotSelect", "Location", (object)Query("Slot 0", "Local Location")); }
-            else if (Part.UseButton == 1) { SendCommand("SlotSelect", "Location", (object)Query("Slot 1", "Local Location")); }
-            else if (Part.UseButton == 2) { SendCommand("SlotSelect", "Location", (object)Query("Slot 2", "Local Location")); }
-            else if (Part.UseButton == 3) { SendCommand("SlotSelect", "Location", (object)Query("Slot 3", "Local Location")); }
+            if(Part.UseButton == 0) { SendCommand("SlotSelect", "Location", Query("Slot 0", "Local Location")); }
+            else if (Part.UseButton == 1) { SendCommand("SlotSelect", "Location", Query("Slot 1", "Local Location")); }
+            else if (Part.UseButton == 2) { SendCommand("SlotSelect", "Location", Query("Slot 2", "Local Location")); }
+            else if (Part.UseButton == 3) { SendCommand("SlotSelect", "Location", Query("Slot 3", "Local Location")); }
         }
     }
 
@@ -591,10 +591,10 @@ namespace CyriRen
         {
             base.Update(DT);
 
-            if (Part.UseButton == 0) { SendCommand("SlotSelect", "Location", (object)Query("Slot 0", "Local Location")); }
-            else if (Part.UseButton == 1) { SendCommand("SlotSelect", "Location", (object)Query("Slot 1", "Local Location")); }
-            else if (Part.UseButton == 2) { SendCommand("SlotSelect", "Location", (object)Query("Slot 2", "Local Location")); }
-            else if (Part.UseButton == 3) { SendCommand("SlotSelect", "Location", (object)Query("Slot 3", "Local Location")); }
+            if (Part.UseButton == 0) { SendCommand("SlotSelect", "Location", Query("Slot 0", "Local Location")); }
+            else if (Part.UseButton == 1) { SendCommand("SlotSelect", "Location", Query("Slot 1", "Local Location")); }
+            else if (Part.UseButton == 2) { SendCommand("SlotSelect", "Location", Query("Slot 2", "Local Location")); }
+            else if (Part.UseButton == 3) { SendCommand("SlotSelect", "Location", Query("Slot 3", "Local Location")); }
         }
     }
 }

@@ -104,8 +104,8 @@ namespace CyriRen
                      // at identical coordinates, with no tolerance.
                      if (MyAP == HisAP)
                      {
-                        AddToLinksB(A, B, a, b);
-                        AddToLinksB(B, A, b, a);
+                        AddLink(A, B, a, b);
+                        AddLink(B, A, b, a);
                         // Only the first matching point on B is linked, so two parts are joined at
                         // most once per point of A.
                         break;
@@ -120,7 +120,7 @@ namespace CyriRen
       /// Fills the first free slot of twelve on Recipient; extra neighbours past twelve are not
       /// recorded.
       /// </summary>
-      private void AddToLinksB( ShipPart Recipient, ShipPart New, byte PAP, byte CAP )
+      private void AddLink( ShipPart Recipient, ShipPart New, byte PAP, byte CAP )
       {
          foreach (var a in PartLinks)
          {
@@ -225,7 +225,7 @@ namespace CyriRen
       public void BuildFromPlan( string[] Plan )
       {
          Vector OL = Location;
-         double OA = (double)Rotation;
+         double OA = Rotation;
          Location = Vector.Empty;
          // Parts are placed relative to an unrotated ship at the origin, then the real pose is
          // restored at the end.
@@ -235,16 +235,14 @@ namespace CyriRen
 
          for (int a = 0; a < Plan.Length; a++)
          {
-            string pLine = Plan[a];
-            
-            string[] plLines = pLine.Split(' ');
-            Parts[a] = DesignMake( plLines[0] ) as ShipPart;
+            string[] Fields = Plan[a].Split(' ');
+            Parts[a] = DesignMake( Fields[0] ) as ShipPart;
 
             if (a > 0)
             {
                // A parent must come earlier in the plan, so its position is already known; any
                // other index clears the whole design.
-               if (int.Parse(plLines[1]) >= a)
+               if (int.Parse(Fields[1]) >= a)
                {
                   this.Log("MakeFromPlan Error: Part #"+a+" has invalid parent index");
                   Clear();
@@ -252,10 +250,10 @@ namespace CyriRen
                   Rotation = OA;
                   return;
                }
-               int Par = int.Parse(plLines[1]);
-               int PAP = int.Parse(plLines[2]);
-               int CAP = int.Parse(plLines[3]);
-               int AAng = int.Parse(plLines[4]);
+               int Par = int.Parse(Fields[1]);
+               int PAP = int.Parse(Fields[2]);
+               int CAP = int.Parse(Fields[3]);
+               int AAng = int.Parse(Fields[4]);
 
                Vector AttLoc = Parts[Par].Location + (Parts[Par].AttachPoints[PAP] + Parts[Par].Rotation);
 
@@ -263,16 +261,16 @@ namespace CyriRen
                // part is moved so its rotated child point lands on the parent's point.
                Parts[a].Location = AttLoc
                        - (Parts[a].AttachPoints[CAP]
-                          + (Angle)( (double)AAng * Math.PI / 12 ));
-               Parts[a].Rotation = (Angle)((double)AAng * Math.PI / 12);
+                          + (AAng * Math.PI / 12));
+               Parts[a].Rotation = AAng * Math.PI / 12;
                
             }
 
-            Parts[a].UseButton = byte.Parse(plLines[5]);
+            Parts[a].UseButton = byte.Parse(Fields[5]);
 
             // Fields from the sixth onward are options, numbered from 0.
-            for (int b = 6; b < plLines.Length; b++)
-               Parts[a].LoadOption(b - 6, plLines[b]);
+            for (int b = 6; b < Fields.Length; b++)
+               Parts[a].LoadOption(b - 6, Fields[b]);
 
             // Links are made after placement, when the attach points are already at their final
             // coordinates.
@@ -297,7 +295,7 @@ namespace CyriRen
 
          // The root gets parent 0 and zero points; the loader skips these fields for the first
          // line, but reads its use button.
-         AddToPlan((DesignEntities[0]) as ShipPart, 0,0,0,(DesignEntities[0] as ShipPart).UseButton);
+         AddToPlan(DesignEntities[0] as ShipPart, 0,0,0,(DesignEntities[0] as ShipPart).UseButton);
 
          List<string> Out = new List<string>();
 
@@ -382,16 +380,16 @@ namespace CyriRen
                {
                   Vector APoint = SP.Location + (v + SP.Rotation);
                   
-                  bool Processed = true;
+                  bool New = true;
 
                   for (int a = 0; a < AttachPoints.Count; a++)
                      if (APoint == AttachPoints[a].Location)
                      {
                         AttachPoints[a] = new AttachPoint {Location = AttachPoints[a].Location, NumberAttached = (byte)(AttachPoints[a].NumberAttached+1)};
-                        Processed = false;
+                        New = false;
                      }
 
-                  if (Processed)
+                  if (New)
                   {
                      AttachPoints.Add( new AttachPoint { Location = APoint, NumberAttached = 1 } );
                   }

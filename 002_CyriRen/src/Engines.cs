@@ -75,10 +75,10 @@ namespace CyriRen
 
             // 2D cross product of the offset from the ship's centre with the force, which is the
             // torque about that centre.
-            double Turq = OLoc.X * Force.Y - OLoc.Y * Force.X;
+            double PartTorque = OLoc.X * Force.Y - OLoc.Y * Force.X;
             // Force is scaled by 0.5/mass and torque by 2/mass, with the torque sign flipped.
             // These factors set how the ship handles.
-            A.ApplyForce(Force / Parent.Mass * 0.5, -Turq / Parent.Mass * 2);
+            A.ApplyForce(Force / Parent.Mass * 0.5, -PartTorque / Parent.Mass * 2);
         }
     }
     class Booster : Engine

@@ -16,13 +16,13 @@ namespace CyriRen
 
       Make("GUIImage", new GUISettings()
       {
-        Texture = "#4B0058DD",
+        Texture = P3GUI.Border,
         Scale = new Size(8.5, 4),
       });
 
       Make("GUIImage", new GUISettings()
       {
-        Texture = "#25002ACC",
+        Texture = P3GUI.Back,
         Scale = new Size(8, 3.5),
       });
 

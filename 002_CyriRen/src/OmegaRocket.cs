@@ -26,7 +26,6 @@ namespace CyriRen
       public override void Update( double DT )
       {
          base.Update(DT);
-         var Owner = Parent;
 
          if (Ignition && Fuel > 0)
          {
@@ -61,7 +60,7 @@ namespace CyriRen
          Mass = 8.0f;
          HP = 50;
          CollisionMap = new Vector[]{
-            new Vector(0,-Math.Sqrt(3.0f)),
+            new Vector(0,-Math.Sqrt(3)),
             new Vector(-1,0),
             new Vector(-1,2),
             new Vector(1,2),
@@ -77,7 +76,7 @@ namespace CyriRen
 
          // Three attach points at the nose and both sides, matching vertices of the collision map.
          AttachPoints = new Vector[] {
-            new Vector(0,-Math.Sqrt(3.0f)),
+            new Vector(0,-Math.Sqrt(3)),
             new Vector(-1,0),
             new Vector(1,0)
          };

@@ -288,7 +288,7 @@ namespace CyriRen
             
 			// Slot c shows entry c+TopIndex. For example, with TopIndex 4 and 9 entries, slots 0
 			// to 4 are shown and slots 5 to 11 are hidden.
-			for (int c = 0; c < 12; c++)
+			for (int c = 0; c < VisibleEntries; c++)
 				{
 				if (c+TopIndex >= Entries.Count)
 					{

@@ -108,8 +108,7 @@ namespace CyriRen
             Make("PartButtonLeft", new GUISettings { Name = "Entry18", Location = new Vector(0, -4.5) });
             Make("PartButtonRight", new GUISettings { Name = "Entry19", Location = new Vector(0, -4.5) });
 
-            // This must equal the number of EntryN buttons above and the loop count of 20 in
-            // UpdateList.
+            // This must equal the number of EntryN buttons above.
             VisibleEntries = 20;
         }
 
@@ -248,7 +247,7 @@ namespace CyriRen
             base.UpdateList();
 
             // Setup entries
-            for (int I = 0; I < 20; I++)
+            for (int I = 0; I < VisibleEntries; I++)
             {
                 // Slots past the end of Entries are hidden, so a short list leaves trailing
                 // buttons invisible rather than empty.

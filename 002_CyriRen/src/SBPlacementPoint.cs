@@ -24,9 +24,9 @@ namespace CyriRen
       {
          if (Visible)
          {
-            Cache.AddWorldSprite(ref Texture, Location, (Angle)Rotation, Scale);
+            Cache.AddWorldSprite(ref Texture, Location, Rotation, Scale);
 
-            Cache.AddWorldSprite( ref ExtraTex, Location, (Angle)Rotation, Scale );
+            Cache.AddWorldSprite( ref ExtraTex, Location, Rotation, Scale );
          }
       }
    }

@@ -321,7 +321,7 @@ namespace CyriRen
             else if (SelectShip != null)
                 {
                 // When idle, the shown ship turns by DT each update.
-                SelectShip.LocalRotation += ((double)DT);
+                SelectShip.LocalRotation += DT;
                 }
                 
             base.Update(DT);

@@ -163,8 +163,8 @@ namespace CyriRen
                             {
                                 // Links are stored on both parts so the removal walk can go
                                 // through the graph either way.
-                                AddToLinksB(A, SP, i, i2);
-                                AddToLinksB(SP, A, i2, i);
+                                AddLink(A, SP, i, i2);
+                                AddLink(SP, A, i2, i);
                                 // Each other part links through at most one of its attach points
                                 // to a given point on A.
                                 break;
@@ -178,7 +178,7 @@ namespace CyriRen
         /// Fills the first empty slot of Recipient's link table. A struct copied by foreach still
         /// points to the same arrays, so writing into LL.Attached changes the stored link.
         /// </summary>
-        void AddToLinksB(ShipPart Recipient, ShipPart New, byte PAP, byte CAP)
+        void AddLink(ShipPart Recipient, ShipPart New, byte PAP, byte CAP)
         {
             foreach (PartLink LL in PartLinks)
                 if (LL.Part == Recipient)
@@ -1043,7 +1043,7 @@ namespace CyriRen
 
                     Cache.AddForegroundSprite(ref Orange,
                                   new Vector((V1.X + V2.X) / 2, (V1.Y + V2.Y) / 2),
-                                  (Angle)(V1 - V2) + (Angle)(Math.PI / 2),
+                                  (Angle)(V1 - V2) + Angle.Right,
                                   new Size((V1 - V2).Magnitude, 0.1));
                 }
             }

@@ -568,7 +568,7 @@ namespace CyriRen
       if (P != null 
           && (Mode != BuildMode.SelectAngle || AttachAngle != 255))
       {
-        SBShip.Attach(P, P.Location, (double)P.Rotation);
+        SBShip.Attach(P, P.Location, P.Rotation);
         P.Solid = true;
         if (P is Engine)
         {
@@ -751,7 +751,7 @@ namespace CyriRen
       NewPart.Location = PlacementLocation +
           (AttachLocation * -1 + NewPart.Rotation);
       // A colliding angle is still shown, but it is flagged so Select will not attach it.
-      NewPart.BadAngle = ((1 << (int)AngleIndex) & AnglesMask) != 0;
+      NewPart.BadAngle = ((1 << AngleIndex) & AnglesMask) != 0;
     }
 
     static bool PartsCollide(ShipPart A, ShipPart B)

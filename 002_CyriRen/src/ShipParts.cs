@@ -493,27 +493,27 @@ namespace CyriRen
             // tether.
             if (Target != null)
                 return;
-            Entity Kicker = null;
+            Entity Hit = null;
             Vector HitPoint = default(Vector);
             // Traces from 1 to 40 units ahead of the whip in its facing direction.
             World.TraceLine(
                 Location + (new Vector(0, 1) + Rotation),
                 Location + (new Vector(0, 40) + Rotation),
                 this,
-                out Kicker,
+                out Hit,
                 out HitPoint
             );
-            if (Kicker != null)
+            if (Hit != null)
             {
                 // Attaches to the parent of what was hit, so hitting a ship part pulls the whole
                 // ship.
-                if (Kicker.Parent != null)
-                    Kicker = Kicker.Parent;
+                if (Hit.Parent != null)
+                    Hit = Hit.Parent;
 
-                this.Target = Kicker;
+                this.Target = Hit;
                 // Stores the hit point in the target's local frame so the anchor follows the
                 // target as it moves and turns.
-                TargetPoint = HitPoint - Kicker.Location - Kicker.Rotation;
+                TargetPoint = HitPoint - Hit.Location - Hit.Rotation;
                 LinkLine.Visible = true;
             }
         }
@@ -566,7 +566,6 @@ namespace CyriRen
                 else
                     OtherWeight = Target.Mass /
                         (Parent.Mass + Target.Mass);
-                Vector VB = Location + (new Vector(0, 1.1) + Rotation) - Parent.Location;
                 Vector Force;
                 // Constant-strength pull of 4 along the tether, independent of its length, applied
                 // as velocity change per DT.
@@ -578,7 +577,6 @@ namespace CyriRen
                 {
                     OtherWeight = Parent.Mass /
                         (Parent.Mass + Target.Mass);
-                    VB = VA - Target.Location;
                     // The equal and opposite pull on the target, sent back toward the whip's
                     // muzzle point.
                     Force = (Location + (new Vector(0, 1.1) + Rotation) - VA).Normalized * 4;

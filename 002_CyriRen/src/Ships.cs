@@ -80,7 +80,7 @@ namespace CyriRen
                 // The explosion is a MuzzleFlash enlarged to TextureSize 4 and left unparented at
                 // the projector's location.
                 Entity boom = World.Make("MuzzleFlash", null, Location);
-                (boom).TextureSize = 4;
+                boom.TextureSize = 4;
                 Destroy();
             }
         }

@@ -27,7 +27,6 @@ namespace CyriRen
       public override void Update(double DT)
       {
          base.Update(DT);
-         var Owner = Parent;
 
          if (Ignition && Fuel > 0)
          {

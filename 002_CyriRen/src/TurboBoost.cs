@@ -31,7 +31,6 @@ namespace CyriRen
          // to this value even with the action held.
          double Amount = 4;
          base.Update(DT);
-         var Owner = Parent;
 
          if (ShouldFire())
          {
