@@ -257,16 +257,16 @@ namespace CyriRen
                     }
                     // The resource is copied byte by byte into memory so the package file can be
                     // closed before returning.
-                    FileStream Find = new FileStream(CachedFile, FileMode.Open, FileAccess.Read);
+                    FileStream Source = new FileStream(CachedFile, FileMode.Open, FileAccess.Read);
                     MemoryStream Buffer = new MemoryStream();
-                    Find.Seek(P.Position, SeekOrigin.Begin);
+                    Source.Seek(P.Position, SeekOrigin.Begin);
                     for (int i = 0; i < P.Length; i++)
                     {
-                        Buffer.WriteByte((byte)Find.ReadByte());
+                        Buffer.WriteByte((byte)Source.ReadByte());
                     }
                     Buffer.Seek(0, SeekOrigin.Begin);
                     Resource R = new Resource() { Data = Buffer, Type = P.Type };
-                    Find.Close();
+                    Source.Close();
                     return R;
                 }
             }

@@ -48,17 +48,17 @@ namespace CyriRen
                 return;
             }
 
-            string[] FI = _Name.Split('.');
+            string[] Parts = _Name.Split('.');
             // Only a three-part name picks a grid cell: "tiles.png.5" gives cell 5, and
             // "tiles.png.grass" gives the alias "grass". A leading digit means the part must parse
             // as an int, or this throws.
-            if (FI.Length == 3)
+            if (Parts.Length == 3)
             {
-                Name = FI[0] + "." + FI[1];
-                if (char.IsNumber(FI[2][0]))
-                    GridID = int.Parse(FI[2]);
+                Name = Parts[0] + "." + Parts[1];
+                if (char.IsNumber(Parts[2][0]))
+                    GridID = int.Parse(Parts[2]);
                 else
-                    GridAlias = FI[2];
+                    GridAlias = Parts[2];
             }
             else
                 Name = _Name;
